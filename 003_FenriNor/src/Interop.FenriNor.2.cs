@@ -30,6 +30,19 @@ namespace FenriNor {
             m_ConnectionPointContainer = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)connectionPointContainer;
         }
         
+        public void Finalize() {
+            // Init never ran: nothing was advised.
+            if (m_ConnectionPoint == null) {
+                return;
+            }
+            foreach (_DFenriNorEvents_SinkHelper sinkHelper in m_aEventSinkHelpers) {
+                m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
+            }
+            m_aEventSinkHelpers.Clear();
+            Marshal.ReleaseComObject(m_ConnectionPoint);
+            m_ConnectionPoint = null;
+        }
+
         public void Dispose() {
             Finalize();
             // Cleanup already ran above, so the finalizer must not repeat it.

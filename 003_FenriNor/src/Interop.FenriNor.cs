@@ -99,6 +99,30 @@ namespace FenriNor {
 	}
 
 	/// <summary>
+	/// TLBIMP: Coclass interface FenriNor
+	/// </summary>
+	[Guid("C7616A38-7BF8-4566-8EF1-4E3767525F77"), CoClass(typeof(FenriNorClass))]
+	[ComImport]
+	public interface FenriNor : _DFenriNor, _DFenriNorEvents_Event {
+	}
+
+	/// <summary>
+	/// TLBIMP: Dispinterface _DFenriNorEvents
+	/// </summary>
+	[Guid("0751A862-34BA-4D85-89CF-40B92B59371B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDispatchable)]
+	[ComImport]
+	public interface _DFenriNorEvents {
+	}
+
+	/// <summary>
+	/// TLBIMP: Event interface _DFenriNorEvents_Event
+	/// </summary>
+	[ComEventInterface(typeof(_DFenriNorEvents), typeof(_DFenriNorEvents_EventProvider)), TypeLibType(TypeLibTypeFlags.FHidden)]
+	[ComVisible(false)]
+	public interface _DFenriNorEvents_Event {
+	}
+
+	/// <summary>
 	/// TLBIMP: Dispinterface _DFenriNor
 	/// </summary>
 	[Guid("C7616A38-7BF8-4566-8EF1-4E3767525F77"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType(TypeLibTypeFlags.FDispatchable)]
