@@ -802,19 +802,20 @@ namespace Renvaren.Controls.Keyboard
 			KeyEventArgs kea = new KeyEventArgs(aKeyCode);
 
 			uint aKey=(uint) kea.KeyValue;
+			uint aChar = aKey;
 			
 			char aLowerCase=(char) kea.KeyValue;
 			// A letter key without Shift is lowered so WM_CHAR carries the lowercase character;
 			// e.g. Keys.A is 65 and becomes 'a', which is 97.
 			if ((aLowerCase >= 'A' && aLowerCase <= 'Z') && ((aKeyCode & Keys.Shift) == 0))
 			{
-				aKey = aLowerCase.ToString().ToLower()[0];
+				aChar = aLowerCase.ToString().ToLower()[0];
 			}
 
-            // The filter is checked against the full key code including modifier bits, but the
-            // message carries aKey. WM_KEYUP is sent either way.
+            // The filter is checked against the full key code including modifier bits. WM_CHAR
+            // carries the character, WM_KEYUP the key code, and WM_KEYUP is sent either way.
             if (KeyPressFilter((uint)aKeyCode))
-			    SendMessage(m_HandlerFocusedControl, WM_CHAR, aKey, 0);
+			    SendMessage(m_HandlerFocusedControl, WM_CHAR, aChar, 0);
 			SendMessage(m_HandlerFocusedControl, WM_KEYUP, aKey, 0);
 		}
 
@@ -952,7 +953,7 @@ namespace Renvaren.Controls.Keyboard
                 m_Keyboard.Clear();
                 if (reader.IsEmptyElement)
                     return;
-                do
+                while (reader.Read())
                 {
                     try
                     {
@@ -978,7 +979,7 @@ namespace Renvaren.Controls.Keyboard
                         }
                     }
                     catch { }
-                }while (reader.Read());
+                }
                 Update();
             }
             catch { }
@@ -1024,7 +1025,7 @@ namespace Renvaren.Controls.Keyboard
                 if (reader.IsEmptyElement)
                     return aLayout;
 
-                do
+                while (reader.Read())
                 {
                     try
                     {
@@ -1044,7 +1045,7 @@ namespace Renvaren.Controls.Keyboard
                         }
                     }
                     catch { }
-                } while(reader.Read());
+                }
             }
             catch
             {
@@ -1083,7 +1084,7 @@ namespace Renvaren.Controls.Keyboard
                 if (reader.IsEmptyElement)
                     return aDescriptor;
 
-                do
+                while (reader.Read())
                 {
                     try
                     {
@@ -1103,7 +1104,7 @@ namespace Renvaren.Controls.Keyboard
                         }
                     }
                     catch { }
-                } while (reader.Read());
+                }
             }
             catch
             {
