@@ -59,6 +59,8 @@ namespace Renvaren.Controls.Keyboard
             }
 
             TabStop = false;
+            // A tap must leave the focus on the control the keys are typed into.
+            SetStyle(ControlStyles.Selectable, false);
 
             // Runs before the handlers are attached, so it only sizes the control when a layout is
             // already present; with the empty default Keyboard it does nothing.
