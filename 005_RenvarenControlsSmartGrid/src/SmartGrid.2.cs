@@ -172,7 +172,9 @@ namespace Renvaren.Controls.SmartGrid
 						catch
 						{
 						}
-						reader.ReadEndElement();
+						// ReadString stops on the Data end tag, but ReadBase64 goes past it.
+						if ( reader.NodeType == XmlNodeType.EndElement && reader.Name == "Data" )
+							reader.ReadEndElement();
 					}
 					if ( reader.NodeType == XmlNodeType.EndElement && reader.Name == "ImageList" )
 						// break on end element of current level

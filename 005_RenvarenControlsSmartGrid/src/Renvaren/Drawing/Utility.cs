@@ -491,6 +491,45 @@ namespace Renvaren.Drawing
 		}
 		#endregion DrawCheckBox
 
+		#region WrapText
+		/// <summary>
+		/// Breaks text into lines no wider than width less 8 pixels of padding, at line feeds and
+		/// preferably at spaces, for the tooltip.
+		/// </summary>
+		internal static WrapTextData WrapText(Graphics gr, string text, Font font, int width)
+		{
+			WrapTextData data = new WrapTextData(text.Length, font, width);
+			int maxWidth = width - 8;
+			System.Collections.Generic.List<DrawLineData> lines = new System.Collections.Generic.List<DrawLineData>();
+			int start = 0;
+			while (start <= text.Length)
+			{
+				int end = text.IndexOf('\n', start);
+				if (end < 0)
+					end = text.Length;
+				int pos = start;
+				do
+				{
+					int len = end - pos;
+					while (len > 1 && gr.MeasureString(text.Substring(pos, len), font).Width > maxWidth)
+					{
+						int space = text.LastIndexOf(' ', pos + len - 1, len - 1);
+						len = space > pos ? space - pos : len - 1;
+					}
+					lines.Add(new DrawLineData(pos, len, (int)gr.MeasureString(text.Substring(pos, len), font).Width));
+					pos += len;
+					while (pos < end && text[pos] == ' ')
+						pos++;
+				} while (pos < end);
+				start = end + 1;
+			}
+			data.Lines = lines.ToArray();
+			data.LineHeight = (int)Math.Ceiling(font.GetHeight(gr));
+			data.Height = data.Lines.Length * data.LineHeight;
+			return data;
+		}
+		#endregion WrapText
+
 		#region DrawToolTip
 		/// <summary>
 		/// Draws a small triangle in the bottom corner of the text rectangle, right corner or left
