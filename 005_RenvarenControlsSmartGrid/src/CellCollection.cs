@@ -334,7 +334,7 @@ namespace Renvaren.Controls.SmartGrid
 				int ixRow = Parent.Rows.IndexOf(r_i);
 				offsety = 0;
 				bool bRowSelected = false;
-				bRowSelected = Parent.ActiveRowIndex == ixRow;
+				bRowSelected = ixRow >= 0 && Parent.ActiveRowIndex == ixRow;
 				// In right-to-left layout each X is mirrored as m_width - offset - width, so
 				// column 0 sits at the right edge.
 				int x_offset = Column_Distances[iFirstVisibleColumn] - Parent.ScrollHPos;

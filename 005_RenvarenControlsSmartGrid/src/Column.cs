@@ -51,8 +51,6 @@ namespace Renvaren.Controls.SmartGrid
 		/// </summary>
 		public Column()
 		{
-			// Only the parameterless constructor sets the minimum width and fill weight; the other
-			// constructors leave them at 0 and 0.0.
 			m_width = SmartGrid.DefaultColumnWidth;
 			m_minimumWidth = SmartGrid.DefaultColumnMinimumWidth;
 			m_fillWeight = 100.0f;
@@ -70,6 +68,8 @@ namespace Renvaren.Controls.SmartGrid
 		public Column(int width, string headerText, string dataMember)
 		{
 			m_width = width;
+			m_minimumWidth = SmartGrid.DefaultColumnMinimumWidth;
+			m_fillWeight = 100.0f;
 			m_HeaderText = headerText;
 			m_DataMember = dataMember;
 			m_ImageMember = "";
@@ -93,11 +93,14 @@ namespace Renvaren.Controls.SmartGrid
 			this.AlternatingStyle = column.AlternatingStyle;
 			this.SelectionStyle = column.SelectionStyle;
 			m_bCustomizeCells = column.CustomizeCells;
-			// Grid line and alignment are reset to their defaults rather than copied from the
-			// source column.
-			m_bGridLine = true;
-			m_Alignment = Alignment.TopLeft;
+			m_bGridLine = column.m_bGridLine;
+			m_Alignment = column.m_Alignment;
 			m_autoSizeColumnMode = column.AutoSizeColumnMode;
+			m_minimumWidth = column.m_minimumWidth;
+			m_fillWeight = column.m_fillWeight;
+			m_cellEdit = column.m_cellEdit;
+			m_editMode = column.m_editMode;
+			m_name = column.m_name;
 		}
 
 		#endregion
@@ -869,8 +872,9 @@ namespace Renvaren.Controls.SmartGrid
 			int result = width;
 			if (this.Parent != null && this.Parent.Cells != null)
 			{
-				int firstRowIndex = allCells ? 0 : this.Parent.Cells.FirstVisibleRowIndex;
-				int lastRowIndex = allCells ? this.Parent.Rows.Count : this.Parent.Cells.LastVisibleRowIndex;
+				int firstRowIndex = allCells ? 0 : Math.Max(0, this.Parent.Cells.FirstVisibleRowIndex);
+				// LastVisibleRowIndex is inclusive, so one past it ends the loop below.
+				int lastRowIndex = allCells ? this.Parent.Rows.Count : this.Parent.Cells.LastVisibleRowIndex + 1;
 				Style std = GetStyle(false, false, false);
 				Style sta = GetStyle(false, false, true);
 

@@ -281,7 +281,9 @@ namespace Renvaren.Controls.SmartGrid
 			}
 			set 
 			{
-				if(column.DataMember == "")
+				if(Data is ColumnCollection)
+					column.HeaderText = Convert.ToString(value);
+				else if(column.DataMember == "")
 					this[column.Index] = value;
 				else
 					this[column.DataMember] = value;

@@ -444,7 +444,10 @@ namespace Renvaren.Controls.SmartGrid
 				m_Timer = null;
 			}
 
-			BackBufferManager.Release();
+			if ( m_doubleBuffered )
+			{
+				BackBufferManager.Release();
+			}
 
 			if ( imgChecked != null )
 			{
@@ -2063,7 +2066,7 @@ namespace Renvaren.Controls.SmartGrid
 		/// boolean string, then an int parse. An empty string counts as unchecked. The new value is
 		/// converted back to the cell's original type, so an int column stays an int.
 		/// </summary>
-		private void ToggleCheck( CheckBoxCell c )
+		private void ToggleCheck( Cell c )
 		{
 			Column column = c.Column;
 			if ( column.CellEdit == CellEditType.CheckBox )
@@ -2136,11 +2139,11 @@ namespace Renvaren.Controls.SmartGrid
 			{
 				return;
 			}
-			if ( isInternal && activate && cell is CheckBoxCell )
+			if ( isInternal && activate && cell.Column.CellEdit == CellEditType.CheckBox )
 			{
 				return;
 			}
-			if ( isInternal && activate && cell.Column.EditMode == EditMode.OnEnter && !( cell is CheckBoxCell ) )
+			if ( isInternal && activate && cell.Column.EditMode == EditMode.OnEnter && cell.Column.CellEdit != CellEditType.CheckBox )
 			{
 				return;
 			}
@@ -2150,12 +2153,12 @@ namespace Renvaren.Controls.SmartGrid
 			if ( m_activeRowIndex >= 0 && m_activeColumnIndex >= 0 &&
 				m_nEditedColumn != m_activeColumnIndex && m_nEditedRow != m_activeRowIndex )
 			{
-				if ( ( cell.Column.CellEdit != CellEditType.None ) || ( cell is CheckBoxCell ) )
+				if ( cell.Column.CellEdit != CellEditType.None )
 				{
 					EnsureVisible( m_activeRowIndex, m_activeColumnIndex );
-					if ( cell is CheckBoxCell )
+					if ( cell.Column.CellEdit == CellEditType.CheckBox )
 					{
-						ToggleCheck( (CheckBoxCell)cell );
+						ToggleCheck( cell );
 					}
 					else
 					{
@@ -2369,7 +2372,7 @@ namespace Renvaren.Controls.SmartGrid
 		private int GetDockedColumnsWidth()
 		{
 			int width = RowHeadersVisible ? RowHeaderWidth : 0;
-			int cDockedColumns = DockedColumns;
+			int cDockedColumns = Math.Min( DockedColumns, m_colColumns.Count );
 			if ( cDockedColumns <= 0 )
 			{
 				return width;
@@ -3085,7 +3088,7 @@ namespace Renvaren.Controls.SmartGrid
 					{
 						++activeColumnIndex;
 					}
-					else
+					else if ( activeColumnIndex > m_dragDropColumn.columnIndexStart && activeColumnIndex <= m_dragDropColumn.columnIndexEnd )
 					{
 						--activeColumnIndex;
 					}
@@ -3100,7 +3103,7 @@ namespace Renvaren.Controls.SmartGrid
 						{
 							++m_nEditedColumn;
 						}
-						else
+						else if ( m_nEditedColumn > m_dragDropColumn.columnIndexStart && m_nEditedColumn <= m_dragDropColumn.columnIndexEnd )
 						{
 							--m_nEditedColumn;
 						}
@@ -3158,7 +3161,6 @@ namespace Renvaren.Controls.SmartGrid
 				{
 					while ( iAmount - ( iAmountLoaded ) > 0 )
 					{
-						++iAmountLoaded;
 						if ( !m_dbConnector.MoveNext() )
 						{
 							CloseConnector();
@@ -3167,6 +3169,7 @@ namespace Renvaren.Controls.SmartGrid
 						}
 						Row r = new Row( RowHeight, m_dbConnector.Current, m_mapLast );
 						m_colRows.Add( r );
+						++iAmountLoaded;
 					}
 				}
 				catch
@@ -3181,16 +3184,12 @@ namespace Renvaren.Controls.SmartGrid
 				if ( m_dataSource != null && m_nRowsLoaded < m_listManager.List.Count )
 				{
 					Mapping mapping = new Mapping( m_listManager.GetItemProperties() );
-					while ( m_nRowsLoaded < m_listManager.List.Count )
+					while ( m_nRowsLoaded < m_listManager.List.Count && iAmount - ( iAmountLoaded ) > 0 )
 					{
-						++iAmountLoaded;
-						if ( iAmount - ( iAmountLoaded ) <= 0 )
-						{
-							return iAmountLoaded;
-						}
 						Row r = new Row( RowHeight, m_listManager.List[m_nRowsLoaded], mapping );
 						m_colRows.Add( r );
 						++m_nRowsLoaded;
+						++iAmountLoaded;
 					}
 					return iAmountLoaded;
 				}
@@ -4336,12 +4335,20 @@ namespace Renvaren.Controls.SmartGrid
 				if ( e.Type == ChangeType.Insert )
 				{
 					++m_activeColumnIndex;
+					if ( e.Index <= m_nEditedColumn )
+					{
+						++m_nEditedColumn;
+					}
 				}
 				else
 				{
-					if ( e.Index < m_activeColumnIndex )
+					if ( e.Index < m_activeColumnIndex && e.Type == ChangeType.Remove )
 					{
 						--m_activeColumnIndex;
+					}
+					if ( e.Index < m_nEditedColumn && e.Type == ChangeType.Remove )
+					{
+						--m_nEditedColumn;
 					}
 					if ( m_activeColumnIndex >= m_colColumns.Count )
 					{
@@ -4390,7 +4397,7 @@ namespace Renvaren.Controls.SmartGrid
 				return;
 			}
 			int total = Columns.m_ColumnDistances[Columns.Count];
-			int fixedWidth = Columns.m_ColumnDistances[DockedColumns];
+			int fixedWidth = Columns.m_ColumnDistances[Math.Min( DockedColumns, Columns.Count )];
 			int iScrollWidth = ScrollVVisible ? ScrollWidth : 0;
 			// The 10 px margin keeps the last column's border inside the visible part of the page.
 			int iExtraMargin = 10;//+10 extra margin for cell borders - otherwise there could be 1 pixel line on the right-most col
@@ -4567,7 +4574,7 @@ namespace Renvaren.Controls.SmartGrid
 			{
 				if ( change == ChangeType.Insert )
 				{
-					if ( index < m_activeRowIndex )
+					if ( index <= m_activeRowIndex )
 					{
 						++m_activeRowIndex;
 					}
@@ -4576,7 +4583,7 @@ namespace Renvaren.Controls.SmartGrid
 						m_activeRowIndex = iInvalidVal;
 					}
 
-					if ( index < m_nEditedRow )
+					if ( index <= m_nEditedRow )
 					{
 						++m_nEditedRow;
 					}
@@ -4610,7 +4617,7 @@ namespace Renvaren.Controls.SmartGrid
 					m_activeColumnIndex = m_activeRowIndex =
 					m_nEditedColumn = m_nEditedRow = iInvalidVal;
 				}
-				else
+				else if ( change == ChangeType.Remove )
 				{
 					if ( index < m_activeRowIndex )
 					{
