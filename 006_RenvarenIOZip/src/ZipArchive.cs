@@ -368,8 +368,8 @@ namespace Renvaren.IO.Zip
 		public void Close()
 		{
 			// Open streams are closed first so their entries are complete before Update writes
-			// them.
-			foreach (Internals.ZipFileEntry entry in this.m_zipEntries)
+			// them. A copy is walked: with AutoUpdate, closing a stream updates (and sorts) the list.
+			foreach (Internals.ZipFileEntry entry in (ArrayList)this.m_zipEntries.Clone())
 			{
 				if (entry.m_stream != null)
 				{

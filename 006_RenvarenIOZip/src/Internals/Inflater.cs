@@ -67,7 +67,7 @@ namespace Renvaren.IO.Zip.Internals
                         }
                         else
                         {
-                            if (r == ErrorState.Ok)
+                            if (r == ErrorState.OK)
                             {
                                 r = (ErrorState)f;
                             }

@@ -27,6 +27,7 @@ namespace Renvaren.IO.Zip.Internals
 
     internal enum ZipFileFlags
     {
+        None = 0,
         /// <summary>
         /// Each flag is a single bit so several can be combined in one value.
         /// </summary>
