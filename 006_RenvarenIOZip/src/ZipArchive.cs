@@ -415,7 +415,8 @@ namespace Renvaren.IO.Zip
 			}
 			if(path != "" && path != null)
 			{
-				path = Path.GetDirectoryName(path);
+				// Mono joins the parts of a nested parent with '/', even under MONO_IOMAP.
+				path = Path.GetDirectoryName(path)?.Replace('/', '\\');
 			}
 			if (path == null || path == "" || path.EndsWith(@"\") == false)
 			{
