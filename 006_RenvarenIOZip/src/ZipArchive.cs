@@ -801,37 +801,14 @@ namespace Renvaren.IO.Zip
 				{
 					throw new ArgumentException("Invalid directory: " + dest);
 				}
-				while (true)
+				foreach (Internals.ZipFileEntry zEntry in this.m_zipEntries)
 				{
-					foreach (Internals.ZipFileEntry zEntry in this.m_zipEntries)
+					// Renames the directory and every entry under it, keeping the rest of each
+					// name under the new prefix.
+					string name = zEntry.GetName(this.m_caseSensitive);
+					if (name == sourcePath || name.StartsWith(sourcePath + @"\") == true)
 					{
-						// Renames every entry whose name begins with the source prefix, keeping
-						// the rest of each name under the new prefix.
-						if (zEntry.GetName(this.m_caseSensitive).StartsWith(sourcePath) == true)
-						{
-							zEntry.Rename(dest + zEntry.GetName(true).Remove(0, sourcePath.Length));
-						}
-					}
-					sourceSplit = sourcePath.Split(new char[] { '\\' });
-					destSplit = destPath.Split(new char[] { '\\' });
-					// Walks up one level on each pass and stops when the root is reached. dest
-					// also moves up while both paths have the same depth.
-					sourcePath = this.GetEntryParent(sourcePath);
-					if (sourcePath.EndsWith(@"\") == true)
-					{
-						sourcePath = sourcePath.Remove(sourcePath.Length - 1, 1);
-					}
-					if (sourcePath == "")
-					{
-						break;
-					}
-					else if(destSplit.Length == sourceSplit.Length)
-					{
-						dest = this.GetEntryParent(dest);
-						if (dest.EndsWith(@"\") == true)
-						{
-							dest = dest.Remove(dest.Length - 1, 1);
-						}
+						zEntry.Rename(dest + zEntry.GetName(true).Remove(0, sourcePath.Length));
 					}
 				}
 			}		
@@ -906,9 +883,10 @@ namespace Renvaren.IO.Zip
 			}
 			ecdir.m_comment = this.m_Comment;
 				
-			// diff counts bytes freed so far by removed entries and shrunk headers, so later
-			// entries slide down by diff. offsetDiff counts bytes inserted by grown headers, which
-			// shift the stored offsets of every later original entry upward.
+			// diff counts bytes freed so far by removed entries and shrunk headers (less headers
+			// grown inside it), so later entries slide down by diff. offsetDiff counts bytes
+			// inserted by grown headers, which shift the stored offsets of every later original
+			// entry upward.
 			int diff = 0;
 			int offsetDiff = 0;
 			// Rewrites the file in place from the start, in local header order (the list was
@@ -955,20 +933,22 @@ namespace Renvaren.IO.Zip
 							throw new IOException(Internals.ZipArchiveError.Read.ToString());
 						}
 						this.m_parentStream.Seek(entry.m_offsetToLocalHeader, SeekOrigin.Begin);
+						// With bit 3 a data descriptor follows the compressed data and moves with it.
+						int ext = ((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Extended) != 0) ? Internals.ExtendedFileHeader.Size : 0;
 						if(entry.IsRemoved() == true)
 						{
 							// Leaves the write position where surviving data should go. The
-							// removed entry's full size (header, name, extra and compressed data)
-							// is then added to the gap.
+							// removed entry's full size (header, name, extra, compressed data and
+							// descriptor) is then added to the gap.
 							this.m_parentStream.Seek(-diff, SeekOrigin.Current);
-							diff += (int)(30 + lfh.m_nameLength + lfh.m_extraLength + lfh.m_compSize);
+							diff += (int)(30 + lfh.m_nameLength + lfh.m_extraLength + entry.m_compSize + ext);
 							this.m_zipEntries.RemoveAt(e);							
 							e--;
 						}
 						else
 						{
 							int from = entry.m_offsetToLocalHeader;
-							int count = (int)(30 + lfh.m_nameLength + lfh.m_extraLength + entry.m_compSize);
+							int count = (int)(30 + lfh.m_nameLength + lfh.m_extraLength + entry.m_compSize + ext);
 							// The entry's new home is its current position minus the bytes freed
 							// ahead of it.
 							entry.m_offsetToLocalHeader -= diff;
@@ -1004,15 +984,16 @@ namespace Renvaren.IO.Zip
 								{
 									// When the gap is at least as large as the new header, the old
 									// header length is kept as the source skip. The new header is
-									// written at the lower target, and the data copy that follows
-									// closes the rest.
+									// written at the lower target, the data copy that follows closes
+									// the rest, and the gap changes by the difference in header size.
+									diff += oldHeader - headerSize;
 									headerSize = oldHeader;						
 								}								
 								from +=	headerSize;
-								// After a header rewrite, only the compressed data remains to be
-								// copied. The header itself has already been written by
-								// _WriteLocalHeader.
-								count = (int)entry.m_compSize;
+								// After a header rewrite, only the compressed data and descriptor
+								// remain to be copied. The header itself has already been written
+								// by _WriteLocalHeader.
+								count = (int)entry.m_compSize + ext;
 								this._WriteLocalHeader(entry);
 							}									
 							int to = (int)this.m_parentStream.Position;
@@ -1323,7 +1304,8 @@ namespace Renvaren.IO.Zip
 		public string Temp
 		{
 			get { return m_Temp; }
-			set { m_Temp = value; }
+			// Ends with a separator, as Initialize makes the default one.
+			set { m_Temp = value.EndsWith(@"\") ? value : value + @"\"; }
 		}
 
 		/// <summary>
@@ -1524,7 +1506,7 @@ namespace Renvaren.IO.Zip
 		}
 
         /// <summary>
-        /// Recursively creates missing parent folders up to the root. They are marked m_ignore so
+        /// Recursively creates missing parent folders below the root. They are marked m_ignore so
         /// they are never written back to the archive and never count as changes in Update.
         /// </summary>
         private bool _AddDummyFolder(string fileName)
@@ -1539,7 +1521,7 @@ namespace Renvaren.IO.Zip
 			} 
             // Ancestors are created first, then this parent. The order of entries in the list does
             // not matter here because callers sort it later.
-            if(entry == null)
+            if(entry == null && parent != @"\")
 			{
 				if(parent != @"\")
 				{
@@ -1702,9 +1684,7 @@ namespace Renvaren.IO.Zip
 			}
 			else
 			{
-				// The name length counts characters, so it equals the byte count only with a
-				// single-byte encoding such as the default ASCII.
-				cdir.m_nameLength = (ushort)entry.m_fileName.Length;
+				cdir.m_nameLength = (ushort)this._GetNameBytes(entry).Length;
 			}
 			if (entry.m_extraBytes == null)
 			{
@@ -1720,7 +1700,7 @@ namespace Renvaren.IO.Zip
 			}
 			else
 			{
-				cdir.m_commentLength = (ushort)entry.m_comment.Length;
+				cdir.m_commentLength = (ushort)Encoding.GetByteCount(entry.m_comment);
 			}
 			// The central directory offset is recorded as written. The flags reset below clear the
 			// new and dirty state once the entry is on disk.
@@ -1728,7 +1708,7 @@ namespace Renvaren.IO.Zip
 			cdir.Write(this.m_parentStream);
 			if (cdir.m_nameLength > 0)
 			{
-				bytes = Encoding.GetBytes(entry.m_fileName);
+				bytes = this._GetNameBytes(entry);
 				this.m_parentStream.Write(bytes, 0, bytes.Length);
 			}
 			if (cdir.m_extraLength > 0)
@@ -1922,7 +1902,7 @@ namespace Renvaren.IO.Zip
 			}
 			else
 			{
-				lfh.m_nameLength = (ushort)entry.m_fileName.Length;
+				lfh.m_nameLength = (ushort)this._GetNameBytes(entry).Length;
 			}
 			if (entry.m_extraBytes == null)
 			{
@@ -1936,7 +1916,7 @@ namespace Renvaren.IO.Zip
 			lfh.Write(this.m_parentStream);
 			if (lfh.m_nameLength > 0)
 			{
-				byte[] bytes = Encoding.GetBytes(entry.m_fileName);
+				byte[] bytes = this._GetNameBytes(entry);
 				this.m_parentStream.Write(bytes, 0, bytes.Length);
 			}
 			if (lfh.m_extraLength > 0)
@@ -1968,18 +1948,29 @@ namespace Renvaren.IO.Zip
 		/// <returns>Zip entry header size.</returns>
         private int _GetEntryHeaderSize(Internals.ZipFileEntry entry)
 		{
-			// 30 is the fixed local header size, plus the name and extra field lengths, with the
-			// same character-count assumption as the writers.
+			// 30 is the fixed local header size, plus the name and extra field lengths, as the
+			// writers count them.
 			int length = 30;
 			if (entry.m_fileName != null)
 			{
-				length += entry.m_fileName.Length;
+				length += this._GetNameBytes(entry).Length;
 			}
 			if (entry.m_extraBytes != null)
 			{
 				length += entry.m_extraBytes.Length;
 			}
 			return length;
+		}
+
+		/// <summary>
+		/// Gets the name of an entry as it is written in its headers: '/' separated, and a
+		/// directory ends with '/' (APPNOTE 4.4.17).
+		/// </summary>
+		/// <param name="entry">Zip entry.</param>
+		/// <returns>The encoded name.</returns>
+		private byte[] _GetNameBytes(Internals.ZipFileEntry entry)
+		{
+			return Encoding.GetBytes(entry.m_fileName.Replace(@"\", "/") + (entry.IsDirectory() ? "/" : ""));
 		}
 
 		/// <summary>
@@ -2107,7 +2098,7 @@ namespace Renvaren.IO.Zip
 			ret |= ((datetime.Day) & 0x1F) << 16;
 			ret |= ((datetime.Hour) & 0x1F) << 11;
 			ret |= ((datetime.Minute) & 0x3F) << 5;
-			ret |= ((datetime.Second) & 0x1F) / 2;		
+			ret |= ((datetime.Second) / 2) & 0x1F;		
 			return (uint)ret;
 		}
 

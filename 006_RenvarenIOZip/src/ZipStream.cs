@@ -165,9 +165,9 @@ namespace Renvaren.IO.Zip
 			m_crc = 0;
 
 			// Password must be set before CryptSeed, because a seed of -1 is derived from the
-			// password.
+			// password. A null password means none, as an empty one.
 			cr = new Crypt();	
-			cr.Password = password;
+			cr.Password = (password == null ? "" : password);
 			CryptSeed = cryptSeed;
 			m_bEncrypted = false;
 			
