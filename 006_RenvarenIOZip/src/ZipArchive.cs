@@ -276,7 +276,8 @@ namespace Renvaren.IO.Zip
 				{
 					crc = (uint)this._DatetimeToMSDosTime(entry.m_modDate) << 16;
 				}
-                zStream = new ZipStream(this.m_parentStream, entry.m_fileName, ZipStreamMode.Read, password, (int)crc);
+                // The password applies only to an encrypted entry.
+                zStream = new ZipStream(this.m_parentStream, entry.m_fileName, ZipStreamMode.Read, isEncrypted ? password : "", (int)crc);
 				// Sets the uncompressed size, which the stream uses to know where the entry ends.
 				zStream.SetLength(lfh.m_size);
 				if (lfh.m_compMethod == 0)

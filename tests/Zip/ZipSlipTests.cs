@@ -96,6 +96,24 @@ namespace Renvaren.Tests.Zip
         }
 
         [Fact]
+        public void PasswordIsUsedOnlyForEncryptedEntries()
+        {
+            using (ZipTestFolder f = new ZipTestFolder())
+            {
+                ZipArchive zip = f.Create("a.zip");
+                ZipTestFolder.WriteEntry(zip, "plain.txt", ZipTestFolder.Text(100), "", 6);
+                ZipTestFolder.WriteEntry(zip, "secret.txt", ZipTestFolder.Text(200), "pw", 6);
+                zip.Close();
+
+                zip = f.Open("a.zip");
+                zip.Extract("", f["out"], "pw", null);
+                zip.Close();
+                Assert.Equal(ZipTestFolder.Text(100), File.ReadAllBytes(f["out/plain.txt"]));
+                Assert.Equal(ZipTestFolder.Text(200), File.ReadAllBytes(f["out/secret.txt"]));
+            }
+        }
+
+        [Fact]
         public void TempFolderWithoutTrailingSeparatorHoldsTheTempFiles()
         {
             using (ZipTestFolder f = new ZipTestFolder())
