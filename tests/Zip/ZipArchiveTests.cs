@@ -181,18 +181,20 @@ namespace Renvaren.Tests.Zip
             using (ZipTestFolder f = new ZipTestFolder())
             {
                 byte[] secret = f.Write("secret.txt", ZipTestFolder.Text(20000));
+                f.Write("stored.txt", ZipTestFolder.Text(300));
                 ZipArchive zip = f.Create("a.zip");
                 zip.Add(f["secret.txt"], "", "pass word", false, 6, null);
+                zip.Add(f["stored.txt"], "", "pass word", false, 0, null);
                 zip.Close();
 
                 zip = f.Open("a.zip");
                 Assert.Equal(FileAttributes.Encrypted | FileAttributes.Compressed, zip.GetAttributes("secret.txt").Attributes);
                 Assert.Equal(secret, ZipTestFolder.ReadEntry(zip, "secret.txt", "pass word"));
-                // A wrong password fails the check byte (1 in 256 passes it and fails on the data instead).
+                // A wrong password fails the check byte; 1 in 256 passes it, and then the CRC check.
                 int refused = 0;
                 foreach (string wrong in new[] { "pass", "word", "Pass word" })
                 {
-                    IOException e = Assert.ThrowsAny<IOException>(() => ZipTestFolder.ReadEntry(zip, "secret.txt", wrong));
+                    IOException e = Assert.ThrowsAny<IOException>(() => zip.Extract("stored.txt", f["bad"], wrong, null));
                     Assert.True(e is InvalidPasswordException || e is ArchiveCorruptedException);
                     refused += e is InvalidPasswordException ? 1 : 0;
                 }
