@@ -21,9 +21,10 @@ static class Program
             Console.Error.WriteLine("usage: ZipExample add <archive> <file-or-folder>... | list <archive> | extract <archive> <folder>  [-p password]");
             return 2;
         }
-        ZipArchive zip = new ZipArchive(rest[1], rest[0] == "add" ? ZipArchiveMode.OpenOrCreate : ZipArchiveMode.Open, FileShare.None);
+        ZipArchive zip = null;
         try
         {
+            zip = new ZipArchive(rest[1], rest[0] == "add" ? ZipArchiveMode.OpenOrCreate : ZipArchiveMode.Open, FileShare.None);
             switch (rest[0])
             {
                 case "add":
@@ -59,7 +60,10 @@ static class Program
         }
         finally
         {
-            zip.Close();
+            if (zip != null)
+            {
+                zip.Close();
+            }
             if (s_entry != null)
             {
                 Console.WriteLine();
