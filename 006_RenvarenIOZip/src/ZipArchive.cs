@@ -1524,10 +1524,7 @@ namespace Renvaren.IO.Zip
             // not matter here because callers sort it later.
             if(entry == null && parent != @"\")
 			{
-				if(parent != @"\")
-				{
-					this._AddDummyFolder(parent);
-				}
+				this._AddDummyFolder(parent);
 				Internals.ZipFileEntry newEntry = this._CreateZipFileEntry(parent, true);
 				newEntry.m_ignore = true;
 				this.m_zipEntries.Add(newEntry);
