@@ -515,7 +515,16 @@ namespace Renvaren.IO.Zip
                                 cr.Decrypt(m_buf, b_read1);
                         }
                         else
+                        {
                             m_eof = true;
+                            // Raw deflate data ends with a code that may need more bits than are
+                            // left; inflate gets one dummy byte after the end, as zlib 1.1 asks.
+                            if (UseHeader)
+                            {
+                                m_buf[0] = 0;
+                                m_zStream.avail_in = 1;
+                            }
+                        }
                     }
                 }
 

@@ -176,6 +176,31 @@ namespace Renvaren.Tests.Zip
         }
 
         [Fact]
+        public void WithAutoUpdateTwoWriteStreamsOpenAtOnceAreBothWritten()
+        {
+            using (ZipTestFolder f = new ZipTestFolder())
+            {
+                ZipArchive zip = f.Create("a.zip");
+                zip.AutoUpdate = true;
+                ZipTestFolder.WriteEntry(zip, "a.txt", ZipTestFolder.Text(1000), "", 6);
+                ZipStream one = zip.OpenFile("one.txt", ZipFileMode.Add);
+                ZipStream two = zip.OpenFile("two.txt", ZipFileMode.Add);
+                one.Write(ZipTestFolder.Text(300), 0, 300);
+                two.Write(ZipTestFolder.Text(500), 0, 500);
+                one.Close();
+                two.Close();
+                zip.Close();
+
+                Assert.Equal(3, ZipTestFolder.CheckLayout(f["a.zip"]));
+                zip = f.Open("a.zip");
+                Assert.Equal(ZipTestFolder.Text(1000), ZipTestFolder.ReadEntry(zip, "a.txt", ""));
+                Assert.Equal(ZipTestFolder.Text(300), ZipTestFolder.ReadEntry(zip, "one.txt", ""));
+                Assert.Equal(ZipTestFolder.Text(500), ZipTestFolder.ReadEntry(zip, "two.txt", ""));
+                zip.Close();
+            }
+        }
+
+        [Fact]
         public void PasswordProtectedEntryNeedsItsPassword()
         {
             using (ZipTestFolder f = new ZipTestFolder())

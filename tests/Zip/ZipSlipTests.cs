@@ -8,7 +8,7 @@ using Sic = System.IO.Compression;
 
 namespace Renvaren.Tests.Zip
 {
-    /// <summary>Slips that gave wrong results: each test failed before its mend.</summary>
+    /// <summary>What rewrites, renames, deletes and moves keep; passwords, the temp folder and how names are written.</summary>
     public class ZipSlipTests
     {
         static string[] Sorted(string[] names)

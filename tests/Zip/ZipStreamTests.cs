@@ -82,6 +82,17 @@ namespace Renvaren.Tests.Zip
                 Assert.True(bytes.Length < size / 2, "compressed to " + bytes.Length);
         }
 
+        [Fact]
+        public void ZlibRawStreamEndingAtTheEndOfItsInputReadsToItsEnd()
+        {
+            // zlib's raw deflate (level 6, window bits -15) of "hello hello hello": its last code ends in the last byte.
+            byte[] packed = { 0xCB, 0x48, 0xCD, 0xC9, 0xC9, 0x57, 0xC8, 0x40, 0x90, 0x00 };
+            ZipStream zs = new ZipStream(new MemoryStream(packed), "data", ZipStreamMode.Read);
+            Assert.Equal("hello hello hello", Encoding.ASCII.GetString(ReadAll(zs)));
+            Assert.Equal(unchecked((int)0xE5F98880), zs.Crc);
+            Assert.Equal(17, zs.Position);
+        }
+
         [Theory]
         [InlineData(CompressionLevel.NoCompression)]
         [InlineData(CompressionLevel.Fastest)]
