@@ -1034,6 +1034,8 @@ namespace Renvaren.Controls.Keyboard
                         switch (reader.Name)
                         {
                             case "Layout":
+                                aLayout.Width *= KeyDescriptor.m_VgaOffset;
+                                aLayout.Height *= KeyDescriptor.m_VgaOffset;
                                 return aLayout;
                             case "KeyDescriptor":
                                 aLayout.KeyDescriptors.Add(ReadKeyDescriptor(reader));

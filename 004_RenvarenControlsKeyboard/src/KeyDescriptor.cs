@@ -19,6 +19,10 @@ namespace Renvaren.Controls.Keyboard
 		/// </summary>
 		internal static SizeF m_ScaleFactor = new SizeF(1, 1);
 
+		/// <summary>
+		/// The layout the key is in, set when that layout is added to a Keyboard.
+		/// </summary>
+		internal Layout m_Owner;
 		private string m_Name;
 		private Rectangle m_Bounds;
 		private bool m_Pressed;
@@ -46,7 +50,12 @@ namespace Renvaren.Controls.Keyboard
 				return new Rectangle(m_Bounds.X * m_VgaOffset, m_Bounds.Y * m_VgaOffset,
 					m_Bounds.Width * m_VgaOffset, m_Bounds.Height * m_VgaOffset);
 			}
-			set { m_Bounds = value; }
+			set
+			{
+				m_Bounds = value;
+				if (m_Owner != null && m_Owner.m_Owner != null)
+					m_Owner.m_Owner.OnRefreshKeyRequired(this);
+			}
 		}
 
 		/// <summary>
@@ -65,7 +74,12 @@ namespace Renvaren.Controls.Keyboard
 		public string KeyText
 		{
 			get { return m_KeyText; }
-			set { m_KeyText = value == null ? "" : value; }
+			set
+			{
+				m_KeyText = value == null ? "" : value;
+				if (m_Owner != null && m_Owner.m_Owner != null)
+					m_Owner.m_Owner.OnRefreshKeyRequired(this);
+			}
 		}
 
 		/// <summary>

@@ -5,8 +5,9 @@ namespace Renvaren.Controls.Keyboard
 	public delegate void KeyPressedEventHandler(object sender, KeyPressedEventArgs e);
 
 	/// <summary>
-	/// Carries the key that was pressed or released. Setting Handled stops the keyboard from
-	/// sending anything for it.
+	/// Carries the key that was pressed or released. Setting Handled stops only the messages of
+	/// this event: set in KeyboardKeyDown, the key-up still sends its own (a text key's characters
+	/// are sent on key-up).
 	/// </summary>
 	public class KeyPressedEventArgs : EventArgs
 	{

@@ -46,6 +46,8 @@ namespace Renvaren.Controls.Keyboard
 		protected override void OnInsertComplete(int index, object value)
 		{
 			((Layout)value).m_Owner = this;
+			foreach (KeyDescriptor aKey in ((Layout)value).KeyDescriptors)
+				aKey.m_Owner = (Layout)value;
 			OnResizeRequired();
 			OnRefreshRequired();
 		}
@@ -72,6 +74,12 @@ namespace Renvaren.Controls.Keyboard
 		{
 			if (ResizeRequired != null)
 				ResizeRequired(this, EventArgs.Empty);
+		}
+
+		internal void OnRefreshKeyRequired(KeyDescriptor aKey)
+		{
+			if (RefreshKeyRequired != null)
+				RefreshKeyRequired(this, new KeyDescriptorEventArgs(aKey));
 		}
 
 		/// <summary>

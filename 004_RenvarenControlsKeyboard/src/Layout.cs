@@ -48,12 +48,12 @@ namespace Renvaren.Controls.Keyboard
 		}
 
 		/// <summary>
-		/// Gets or sets the width. Like the key geometry it is set as the layout file gives it
-		/// and read scaled by the VGA offset.
+		/// Gets or sets the width in control pixels. LoadXml scales the layout file's width by the
+		/// VGA offset.
 		/// </summary>
 		public int Width
 		{
-			get { return m_Width * KeyDescriptor.m_VgaOffset; }
+			get { return m_Width; }
 			set
 			{
 				m_Width = value;
@@ -67,7 +67,7 @@ namespace Renvaren.Controls.Keyboard
 		/// </summary>
 		public int Height
 		{
-			get { return m_Height * KeyDescriptor.m_VgaOffset; }
+			get { return m_Height; }
 			set
 			{
 				m_Height = value;

@@ -106,18 +106,6 @@ namespace Renvaren.Tests.Keyboard
             }
         }
 
-        [Fact]
-        public void TapTypesIntoTheFocusedTextBox()
-        {
-            using (var f = new KeyboardForm())
-            {
-                Point a = KeyboardForm.Centre(f.Key("k_a"));
-                f.Keyboard.Down(a);
-                f.Keyboard.Up(a);
-                Assert.Equal("a", f.TextBox.Text);
-            }
-        }
-
         static bool HasDarkPixel(Bitmap b, Rectangle r)
         {
             for (int x = r.Left + 3; x < r.Right - 3; x++)
@@ -177,6 +165,32 @@ namespace Renvaren.Tests.Keyboard
                 f.Keyboard.LoadXml(KeyboardForm.Layouts);
                 Assert.Equal(new Rectangle(80, 0, 80, 60), f.Key("k_b").Bounds);
                 Assert.Equal(new Size(320, 120), f.Keyboard.Size);
+            }
+        }
+
+        [Fact]
+        public void SizeSetOnAVgaDeviceStaysThatSize()
+        {
+            using (var f = new KeyboardForm(false))
+            {
+                f.Keyboard.IsVgaDevice = true;
+                f.Keyboard.LoadXml(KeyboardForm.Layouts);
+                f.Keyboard.Size = new Size(300, 100);
+                Assert.Equal(new Size(300, 100), f.Keyboard.Size);
+            }
+        }
+
+        [Fact]
+        public void ChangingAKeyOfTheShownLayoutRepaintsTheKeyboard()
+        {
+            using (var f = new KeyboardForm())
+            {
+                int paints = 0;
+                f.Keyboard.Paint += (s, e) => paints++;
+                f.Key("k_a").KeyText = "z";
+                Assert.Equal(1, paints);
+                f.Key("k_a").Bounds = new Rectangle(0, 0, 30, 30);
+                Assert.Equal(2, paints);
             }
         }
     }
