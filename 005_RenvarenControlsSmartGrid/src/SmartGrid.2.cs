@@ -135,29 +135,14 @@ namespace Renvaren.Controls.SmartGrid
 					return;
 				}
 
-				byte[] buffer = new byte[1000];
 				while ( reader.Read() )
 				{
 					if ( reader.Name == "Data" )
 					{
 						try
 						{
-							MemoryStream ms;
-							int ncnt;
-
-							if ( reader is XmlTextReader )
-							{
-								ms = new MemoryStream();
-								while ( ( ncnt = ( (XmlTextReader)reader ).ReadBase64( buffer, 0, 1000 ) ) > 0 )
-								{
-									ms.Write( buffer, 0, ncnt );
-								}
-								ms.Position = 0;
-							}
-							else
-							{
-								ms = new MemoryStream( Convert.FromBase64String( reader.ReadString() ) );
-							}
+							// ReadString stops on the Data end tag, which the next Read steps past.
+							MemoryStream ms = new MemoryStream( Convert.FromBase64String( reader.ReadString() ) );
 
 							Bitmap bmp = new Bitmap( ms );
 							if ( _designTimeCallback != null )
@@ -172,9 +157,6 @@ namespace Renvaren.Controls.SmartGrid
 						catch
 						{
 						}
-						// ReadString stops on the Data end tag, but ReadBase64 goes past it.
-						if ( reader.NodeType == XmlNodeType.EndElement && reader.Name == "Data" )
-							reader.ReadEndElement();
 					}
 					if ( reader.NodeType == XmlNodeType.EndElement && reader.Name == "ImageList" )
 						// break on end element of current level

@@ -99,7 +99,9 @@ namespace Renvaren.Tests.Grid
                 Assert.Equal(new object[] { "Fruit", "name", 90, "Warm" }, new object[] { fruit.HeaderText, fruit.DataMember, fruit.Width, fruit.Style });
                 Assert.Equal(CellEditType.CheckBox, icon.CellEdit);
                 Assert.Equal(Alignment.MiddleCenter, icon.Alignment);
-                Assert.Equal(1, icon.ImageList.Images.Count);
+                Assert.Equal(3, icon.ImageList.Images.Count);
+                Assert.Equal(new[] { Color.Red.ToArgb(), Color.Lime.ToArgb(), Color.Blue.ToArgb() },
+                    new[] { ((Bitmap)icon.ImageList.Images[0]).GetPixel(0, 0).ToArgb(), ((Bitmap)icon.ImageList.Images[1]).GetPixel(0, 0).ToArgb(), ((Bitmap)icon.ImageList.Images[2]).GetPixel(0, 0).ToArgb() });
                 Assert.Equal(new Size(6, 6), icon.ImageList.ImageSize);
             }
         }
