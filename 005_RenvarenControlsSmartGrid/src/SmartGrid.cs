@@ -2236,7 +2236,11 @@ namespace Renvaren.Controls.SmartGrid
 						EditingTextBox.Hide();
 						if ( AutoFocus )
 						{
+							// The text box is out of Controls while the grid takes the focus, so the
+							// focus is not handed on to it as the grid's active control.
+							Controls.Remove( EditingTextBox );
 							Focus();
+							Controls.Add( EditingTextBox );
 						}
 					}
 					else

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using Renvaren.Controls.SmartGrid;
 
@@ -35,6 +36,25 @@ namespace Renvaren.Tests.Grid
         {
             Grid.Refresh();
             Application.DoEvents();
+        }
+
+        // Posts a key's down and up messages to the window that has the focus, through Mono's
+        // window system layer (XplatUI), and runs the application's message loop until it is
+        // idle, which translates and preprocesses them as it does a key pressed on the keyboard.
+        public void PressKey(Keys key)
+        {
+            Type xplatui = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI");
+            Type message = typeof(Form).Assembly.GetType("System.Windows.Forms.Msg");
+            BindingFlags flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+            object focus = xplatui.GetMethod("GetFocus", flags).Invoke(null, null);
+            MethodInfo post = xplatui.GetMethod("PostMessage", flags, null, new[] { typeof(IntPtr), message, typeof(IntPtr), typeof(IntPtr) }, null);
+            foreach (int keyMessage in new[] { 0x100, 0x101 }) // WM_KEYDOWN, WM_KEYUP
+                post.Invoke(null, new object[] { focus, Enum.ToObject(message, keyMessage), (IntPtr)(int)key, (IntPtr)1 });
+            ApplicationContext loop = new ApplicationContext();
+            EventHandler idle = null;
+            idle = (sender, e) => { Application.Idle -= idle; loop.ExitThread(); };
+            Application.Idle += idle;
+            Application.Run(loop);
         }
 
         public Bitmap Picture()

@@ -110,6 +110,29 @@ namespace Renvaren.Tests.Grid
         }
 
         [Fact]
+        public void AfterAnEditEndedWithReturnTheGridTakesTheKeys()
+        {
+            using (GridHost host = new GridHost())
+            {
+                DataTable table = Stock();
+                StockColumns(host.Grid);
+                host.Grid.KeyNavigation = true;
+                host.Grid.DataSource = table;
+                host.Grid.ActivateCell(1, 1);
+                host.Grid.EditSelectedCell();
+                host.Pump();
+
+                host.PressKey(Keys.D9);
+                host.PressKey(Keys.Return);
+                host.Grid.ActivateCell(1, 2);
+                host.PressKey(Keys.Return);
+
+                Assert.Equal(9, table.Rows[1]["Quantity"]);
+                Assert.Equal(true, table.Rows[1]["Ordered"]);
+            }
+        }
+
+        [Fact]
         public void SelectionChangingCanCancelAMove()
         {
             using (GridHost host = new GridHost())
