@@ -31,6 +31,7 @@ namespace SmartGridExample
             grid.Dock = DockStyle.Fill;
             grid.HeaderVistaStyle = true;
             grid.ShowToolTips = true;
+            grid.KeyNavigation = true;
             grid.Columns.Add(new Column { Width = 140, HeaderText = "Item", DataMember = "Item", CellEdit = CellEditType.TextBox, EditMode = EditMode.OnEnter });
             grid.Columns.Add(new Column { Width = 70, HeaderText = "Quantity", DataMember = "Quantity", CellEdit = CellEditType.TextBox, EditMode = EditMode.OnEnter, Alignment = Alignment.TopRight });
             grid.Columns.Add(new Column { Width = 60, HeaderText = "Ordered", DataMember = "Ordered", CellEdit = CellEditType.CheckBox, EditMode = EditMode.OnEnter, Alignment = Alignment.MiddleCenter });
