@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Renvaren.Tests.Grid
 {
-    // The slips of issue 9, each seen to give a wrong result before its mend.
+    // Selection, column moves and inserts, row loading, header values, auto-size, check boxes and disposal.
     public class SlipTests
     {
         static GridHost Letters(int rows, params string[] columns)
