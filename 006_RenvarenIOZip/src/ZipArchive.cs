@@ -897,9 +897,7 @@ namespace Renvaren.IO.Zip
 			for(int e = 0; e < this.m_zipEntries.Count; e++)
 			{
 				Internals.ZipFileEntry entry = (Internals.ZipFileEntry)this.m_zipEntries[e];
-				// A new entry whose write stream is still open is not complete yet; the Update of
-				// its close writes it.
-				if(entry.m_ignore == false && (entry.m_new == false || entry.IsOpened() == false))
+				if(entry.m_ignore == false && entry.IsBeingWritten() == false)
 				{
 					// New entries have their data in a temporary file. Sorting places them last,
 					// so they are appended after all surviving original data.
@@ -1015,7 +1013,7 @@ namespace Renvaren.IO.Zip
 			int n = 0;
 			foreach (Internals.ZipFileEntry entry in this.m_zipEntries)
 			{
-				if(entry.m_ignore == false && (entry.m_new == false || entry.IsOpened() == false))
+				if(entry.m_ignore == false && entry.IsBeingWritten() == false)
 				{
 					this._WriteZipFileEntry(entry);
 					n++;

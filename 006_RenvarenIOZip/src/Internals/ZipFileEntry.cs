@@ -94,6 +94,15 @@ namespace Renvaren.IO.Zip.Internals
             return m_stream != null;
         }
 
+        /// <summary>
+        /// A new entry whose write stream is still open is not complete yet: Update leaves it for
+        /// the Update of its close.
+        /// </summary>
+        internal bool IsBeingWritten()
+        {
+            return m_new == true && m_stream != null;
+        }
+
         internal string GetName(bool caseSensitive)
         {
             return caseSensitive ? m_fileName : m_fileName.ToLower();
