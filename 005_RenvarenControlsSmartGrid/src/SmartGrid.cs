@@ -2268,7 +2268,11 @@ namespace Renvaren.Controls.SmartGrid
 								ctl.Hide();
 								if ( AutoFocus )
 								{
+									// The control is out of Controls while the grid takes the focus, so the
+									// focus is not handed on to it as the grid's active control.
+									Controls.Remove( ctl );
 									Focus();
+									Controls.Add( ctl );
 								}
 							}
 							else

@@ -133,6 +133,34 @@ namespace Renvaren.Tests.Grid
         }
 
         [Fact]
+        public void AfterACustomControlEditEndedTheGridTakesTheKeys()
+        {
+            using (GridHost host = new GridHost())
+            {
+                DataTable table = Stock();
+                StockColumns(host.Grid);
+                ComboBox names = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+                names.Items.AddRange(new object[] { "Apples", "Pears", "Plums" });
+                host.Grid.Columns[0].CellEdit = CellEditType.Custom;
+                host.Grid.Columns[0].CellEditCustomControl = names;
+                host.Grid.BeforeCustomEdit += (s, e) => names.SelectedItem = e.Cell.Data;
+                host.Grid.AfterCustomEdit += (s, e) => e.Cell.Data = names.SelectedItem;
+                host.Grid.KeyNavigation = true;
+                host.Grid.DataSource = table;
+                host.Grid.ActivateCell(1, 0);
+                host.Grid.EditSelectedCell();
+                host.Pump();
+
+                host.PressKey(Keys.Down);
+                host.Grid.ActivateCell(1, 2);
+                host.PressKey(Keys.Return);
+
+                Assert.Equal("Plums", table.Rows[1]["Item"]);
+                Assert.Equal(true, table.Rows[1]["Ordered"]);
+            }
+        }
+
+        [Fact]
         public void SelectionChangingCanCancelAMove()
         {
             using (GridHost host = new GridHost())
