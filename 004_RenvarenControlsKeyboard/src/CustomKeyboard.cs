@@ -814,9 +814,9 @@ namespace Renvaren.Controls.Keyboard
 				aChar = aLowerCase.ToString().ToLower()[0];
 			}
 
-            // The filter is checked against the full key code including modifier bits. WM_CHAR
-            // carries the character, WM_KEYUP the key code, and WM_KEYUP is sent either way.
-            if (KeyPressFilter((uint)aKeyCode))
+            // The filter is checked against the key code without modifier bits. WM_CHAR carries
+            // the character, WM_KEYUP the key code, and WM_KEYUP is sent either way.
+            if (KeyPressFilter((uint)(aKeyCode & Keys.KeyCode)))
 			    SendMessage(m_HandlerFocusedControl, WM_CHAR, aChar, 0);
 			SendMessage(m_HandlerFocusedControl, WM_KEYUP, aKey, 0);
 		}
