@@ -47,6 +47,7 @@ namespace CustomInstaller
 			{
 				string PocketLoc = null;
 				object locValue = rk.GetValue(null);
+				rk.Close();
 				if (locValue != null)
 				{
 					PocketLoc = locValue.ToString();
@@ -78,6 +79,7 @@ namespace CustomInstaller
 					proc.StartInfo.Arguments = Arguments;
 					// The process is not waited on, so Commit returns while the sync manager runs.
 					proc.Start();
+					proc.Dispose();
 				}
 			}
 			else 
