@@ -129,9 +129,9 @@ namespace Renvaren.IO.Zip
 			Internals.ZipArchiveError retval; 
 			m_parentStream = stream;
 			retval = this._ReadEndCentralDir(ecdir);
-			// A stream with no end record is treated as a new, empty archive, and a blank record
-			// is written. Any other read error aborts construction.
-			if (retval == Internals.ZipArchiveError.NotFound)
+			// An empty stream is a new, empty archive, and a blank record is written. A stream
+			// with data but no end record, or any other read error, aborts construction.
+			if (retval == Internals.ZipArchiveError.NotFound && stream.Length == 0)
 			{
 				this._WriteEndCentralDir(ecdir);
 			}
@@ -1815,8 +1815,8 @@ namespace Renvaren.IO.Zip
 			int offset = 0;
 			int size = (int)this.m_parentStream.Length - 18 - 4;
 
-            // A stream shorter than 22 bytes cannot hold the record. NotFound makes Initialize
-            // write a fresh one, which is how an empty file becomes an archive.
+            // A stream shorter than 22 bytes cannot hold the record. For an empty one NotFound
+            // makes Initialize write a fresh one, which is how an empty file becomes an archive.
             if(size < 0)
 			{
 				return Internals.ZipArchiveError.NotFound;

@@ -8,7 +8,7 @@ using Sic = System.IO.Compression;
 
 namespace Renvaren.Tests.Zip
 {
-    /// <summary>What rewrites, renames, deletes and moves keep; passwords, the temp folder and how names are written.</summary>
+    /// <summary>What rewrites, renames, deletes and moves keep; passwords, the temp folder and how names are written; data that is no archive.</summary>
     public class ZipSlipTests
     {
         static string[] Sorted(string[] names)
@@ -130,6 +130,16 @@ namespace Renvaren.Tests.Zip
                 Assert.Equal(ZipTestFolder.Text(200), ZipTestFolder.ReadEntry(zip, "b.txt", ""));
                 zip.Close();
             }
+        }
+
+        [Fact]
+        public void OpeningDataThatIsNoArchiveLeavesItAsItIs()
+        {
+            byte[] data = ZipTestFolder.Text(100);
+            MemoryStream ms = new MemoryStream();
+            ms.Write(data, 0, data.Length);
+            Assert.Throws<IOException>(() => new ZipArchive(ms));
+            Assert.Equal(data, ms.ToArray());
         }
 
         [Fact]
