@@ -64,6 +64,7 @@ namespace Renvaren.IO.Zip
 		private ZipArchiveMode m_Mode = ZipArchiveMode.Open;
 		private Stream m_parentStream = null;
 		private ArrayList m_zipEntries = null;
+		private ArrayList m_tempFiles = new ArrayList();
 		private bool m_bDirty = false;
 		private byte[] BLOCK = new byte[BLOCK_SIZE];
 		private static int BLOCK_SIZE = 16384;
@@ -331,6 +332,7 @@ namespace Renvaren.IO.Zip
 				{
 					entry = this._CreateZipFileEntry(fileName, false);
 					entry.m_tempFile = this._GetTempFileName();
+					this.m_tempFiles.Add(entry.m_tempFile);
 					// A compression level of 0 means stored. Any other level, including -1,
 					// deflates.
 					entry.m_flags |= ((compLevel == 0) ? 0 : Internals.ZipFileFlags.ZipEntry_Deflated);
@@ -381,8 +383,12 @@ namespace Renvaren.IO.Zip
 			this.m_parentStream.Close();
 			m_zipEntries.Clear();
 			m_zipEntries = null;
-			// Temporary files are cleared only after Update has copied them into the archive.
-			this.CleanTemp();
+			// Update deletes the temporary files it copies. This archive's others (entries removed
+			// before an update) are cleared last; those of other archives in the folder are left.
+			foreach (string tempFile in this.m_tempFiles)
+			{
+				File.Delete(tempFile);
+			}
 		}
 
 		/// <summary>
@@ -1448,6 +1454,7 @@ namespace Renvaren.IO.Zip
 				}
 			}
 			System.IO.File.Delete(entry.m_tempFile);
+			this.m_tempFiles.Remove(entry.m_tempFile);
 			return Internals.ZipArchiveError.OK;
 		}
 

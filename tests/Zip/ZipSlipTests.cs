@@ -8,7 +8,7 @@ using Sic = System.IO.Compression;
 
 namespace Renvaren.Tests.Zip
 {
-    /// <summary>What rewrites, renames, deletes and moves keep; passwords, the temp folder and how names are written; data that is no archive.</summary>
+    /// <summary>What rewrites, renames, deletes and moves keep; passwords, the temp folder (also when two archives share it) and how names are written; data that is no archive.</summary>
     public class ZipSlipTests
     {
         static string[] Sorted(string[] names)
@@ -129,6 +129,27 @@ namespace Renvaren.Tests.Zip
                 zip = f.Open("a.zip");
                 Assert.Equal(ZipTestFolder.Text(200), ZipTestFolder.ReadEntry(zip, "b.txt", ""));
                 zip.Close();
+            }
+        }
+
+        [Fact]
+        public void ClosingAnArchiveKeepsTheTempFilesOfAnotherOneInTheSameFolder()
+        {
+            using (ZipTestFolder f = new ZipTestFolder())
+            {
+                ZipArchive a = f.Create("a.zip");
+                ZipArchive b = f.Create("b.zip");
+                ZipTestFolder.WriteEntry(a, "a1.txt", ZipTestFolder.Text(100), "", 6);
+                a.Update();
+                ZipTestFolder.WriteEntry(b, "b.txt", ZipTestFolder.Text(200), "", 6);
+                ZipTestFolder.WriteEntry(a, "a2.txt", ZipTestFolder.Text(300), "", 6);
+                a.Close();
+                b.Close();
+
+                Assert.Empty(Directory.GetFiles(f["tmp"]));
+                b = f.Open("b.zip");
+                Assert.Equal(ZipTestFolder.Text(200), ZipTestFolder.ReadEntry(b, "b.txt", ""));
+                b.Close();
             }
         }
 
