@@ -1988,7 +1988,7 @@ namespace Renvaren.IO.Zip
 			byte level = 0;
 			int pos = 0;
 
-			while ((pos = path.IndexOf('/', pos + 1)) >= 0)
+			while ((pos = path.IndexOf('\\', pos + 1)) >= 0)
 			{
 				if (pos != path.Length - 1)
 				{

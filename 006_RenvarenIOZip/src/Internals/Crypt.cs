@@ -139,6 +139,7 @@ namespace Renvaren.IO.Zip.Internals
 			RNGCryptoServiceProvider rndgen = new RNGCryptoServiceProvider();
 			byte[] rnd = new byte[10];
 			rndgen.GetBytes(rnd);
+			rndgen.Dispose();
 			for(i=0;i<10;i++)
 				m_Header_temp[i] = rnd[i];
 			m_Header_temp[i++] = (byte)((seed>>16)&0xff);
