@@ -64,6 +64,7 @@ namespace Renvaren.IO.Zip
 		private ZipArchiveMode m_Mode = ZipArchiveMode.Open;
 		private Stream m_parentStream = null;
 		private ArrayList m_zipEntries = null;
+		private ArrayList m_tempFiles = new ArrayList();
 		private bool m_bDirty = false;
 		private byte[] BLOCK = new byte[BLOCK_SIZE];
 		private static int BLOCK_SIZE = 16384;
@@ -129,9 +130,9 @@ namespace Renvaren.IO.Zip
 			Internals.ZipArchiveError retval; 
 			m_parentStream = stream;
 			retval = this._ReadEndCentralDir(ecdir);
-			// A stream with no end record is treated as a new, empty archive, and a blank record
-			// is written. Any other read error aborts construction.
-			if (retval == Internals.ZipArchiveError.NotFound)
+			// An empty stream is a new, empty archive, and a blank record is written. A stream
+			// with data but no end record, or any other read error, aborts construction.
+			if (retval == Internals.ZipArchiveError.NotFound && stream.Length == 0)
 			{
 				this._WriteEndCentralDir(ecdir);
 			}
@@ -331,6 +332,7 @@ namespace Renvaren.IO.Zip
 				{
 					entry = this._CreateZipFileEntry(fileName, false);
 					entry.m_tempFile = this._GetTempFileName();
+					this.m_tempFiles.Add(entry.m_tempFile);
 					// A compression level of 0 means stored. Any other level, including -1,
 					// deflates.
 					entry.m_flags |= ((compLevel == 0) ? 0 : Internals.ZipFileFlags.ZipEntry_Deflated);
@@ -381,8 +383,12 @@ namespace Renvaren.IO.Zip
 			this.m_parentStream.Close();
 			m_zipEntries.Clear();
 			m_zipEntries = null;
-			// Temporary files are cleared only after Update has copied them into the archive.
-			this.CleanTemp();
+			// Update deletes the temporary files it copies. This archive's others (entries removed
+			// before an update) are cleared last; those of other archives in the folder are left.
+			foreach (string tempFile in this.m_tempFiles)
+			{
+				File.Delete(tempFile);
+			}
 		}
 
 		/// <summary>
@@ -1448,6 +1454,7 @@ namespace Renvaren.IO.Zip
 				}
 			}
 			System.IO.File.Delete(entry.m_tempFile);
+			this.m_tempFiles.Remove(entry.m_tempFile);
 			return Internals.ZipArchiveError.OK;
 		}
 
@@ -1815,8 +1822,8 @@ namespace Renvaren.IO.Zip
 			int offset = 0;
 			int size = (int)this.m_parentStream.Length - 18 - 4;
 
-            // A stream shorter than 22 bytes cannot hold the record. NotFound makes Initialize
-            // write a fresh one, which is how an empty file becomes an archive.
+            // A stream shorter than 22 bytes cannot hold the record. For an empty one NotFound
+            // makes Initialize write a fresh one, which is how an empty file becomes an archive.
             if(size < 0)
 			{
 				return Internals.ZipArchiveError.NotFound;
@@ -1981,7 +1988,7 @@ namespace Renvaren.IO.Zip
 			byte level = 0;
 			int pos = 0;
 
-			while ((pos = path.IndexOf('/', pos + 1)) >= 0)
+			while ((pos = path.IndexOf('\\', pos + 1)) >= 0)
 			{
 				if (pos != path.Length - 1)
 				{
