@@ -106,7 +106,8 @@ namespace Renvaren.Controls.SmartGrid
         {
             Row row;
             // Index -1 means the header row only while column headers are visible. Any other index
-            // must be in range, because InnerList is indexed directly.
+            // must be in range, because InnerList is indexed directly. The header row is not in the
+            // list, so the visible count and the topmost row are left alone for it.
             if (index == -1 && Parent.ColumnHeadersVisible)
                 row = Parent.Rows.HeaderRow;
             else
@@ -115,7 +116,7 @@ namespace Renvaren.Controls.SmartGrid
             // This runs before row.Height changes, so IsDockedRow still counts the row as visible.
             // Hiding a docked row pulls the next visible row into the docked region, so the
             // topmost row moves on by one visible row.
-            if (row.Height > 0 && height == 0)
+            if (row.Height > 0 && height == 0 && index >= 0)
             {
                 m_nVisibleCount--;
                 if (Parent.TopmostRowIndexInternal == index)
@@ -125,7 +126,7 @@ namespace Renvaren.Controls.SmartGrid
                 if (Parent.ActiveRowIndex == index)
                     Parent.ActiveRowIndex = -1;
             }
-            else if (row.Height == 0 && height > 0)
+            else if (row.Height == 0 && height > 0 && index >= 0)
                 m_nVisibleCount++;
 
             // Kept for the RowResize event and for the show-row check below.
@@ -133,7 +134,7 @@ namespace Renvaren.Controls.SmartGrid
             row.Height = height;
             // Runs after the new height is set, so the row just shown can become the new topmost
             // row.
-            if (oldHeight == 0 && height > 0 && Parent.TopmostRowIndexInternal > index)
+            if (oldHeight == 0 && height > 0 && index >= 0 && Parent.TopmostRowIndexInternal > index)
                 Parent.TopmostRowIndexInternal = GetPreviousVisibleRowIndex(Parent.TopmostRowIndexInternal);
             // The resize event fires before the general rows-changed notification.
             Parent.OnRowResize(new RowResizeEventArgs(row, oldHeight));

@@ -150,9 +150,9 @@ namespace Renvaren.Controls.SmartGrid
 		public Style this[int index] 
 		{
 			get { return (Style)(List[index]); }
-			// Writing through InnerList bypasses the CollectionBase hooks, so the Changed
-			// subscriptions are not moved to the new style.
-			set { InnerList[index] = value;}
+			// Writing through List runs OnSetComplete, which moves the Changed subscription to
+			// the new style.
+			set { List[index] = value;}
 		}
 
 		/// <summary>

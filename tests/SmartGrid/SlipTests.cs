@@ -8,7 +8,8 @@ using Xunit;
 
 namespace Renvaren.Tests.Grid
 {
-    // Selection, column moves and inserts, row loading, header values, auto-size, check boxes and disposal.
+    // Selection, column moves and inserts, row loading, header values, auto-size, check boxes, header row
+    // height, replaced styles and disposal.
     public class SlipTests
     {
         static GridHost Letters(int rows, params string[] columns)
@@ -216,6 +217,37 @@ namespace Renvaren.Tests.Grid
             foreach (Column copy in new[] { source.Clone(), new Column(source) })
                 Assert.Equal(new object[] { 90, "Source", CellEditType.CheckBox, EditMode.Auto, "src", Alignment.MiddleRight, false, 30, 250f },
                     new object[] { copy.Width, copy.HeaderText, copy.CellEdit, copy.EditMode, copy.Name, copy.Alignment, copy.GridLine, copy.MinimumWidth, copy.FillWeight });
+        }
+
+        [Fact]
+        public void WithTheHeaderRowHiddenACutOffLastRowCanBeScrolledTo()
+        {
+            // 19 rows of 16 pixels overflow the 300 pixels of the grid without its header.
+            using (GridHost host = Letters(300 / 16 + 1, "A"))
+            {
+                Assert.Equal(16, host.Grid.RowHeight);
+                host.Grid.Rows.SetHeight(-1, 0);
+                host.Pump();
+                Assert.True(host.Grid.ScrollVVisible);
+            }
+        }
+
+        [Fact]
+        public void AStyleSetByIndexRedrawsTheGridWhenItChanges()
+        {
+            using (GridHost host = Letters(1, "A"))
+            {
+                host.Grid.Styles.Add(new Style { Name = "Plain" });
+                host.Grid.Columns[0].Style = "Plain";
+                Style replacement = new Style { Name = "Plain" };
+                host.Grid.Styles[0] = replacement;
+                host.Pump();
+                replacement.BackColor = Color.Blue;
+                host.Grid.Invalidate();
+                Application.DoEvents();
+                using (Bitmap shot = host.Picture())
+                    Assert.Equal(Color.Blue.ToArgb(), shot.GetPixel(50, host.Grid.ColumnHeaderHeight + 2).ToArgb());
+            }
         }
 
         [Fact]
