@@ -99,7 +99,7 @@ namespace Renvaren.Controls.SmartGrid
 			bool bChecked = Checked;
 			// The checked and unchecked images live in separate tables, so the same colour key can
 			// be reused by both.
-			int key = GetHashKey(cbForeColor, cbBackColor);
+			string key = GetHashKey(cbForeColor, cbBackColor);
 			Hashtable htDest = bChecked ? this.Parent.m_htCheckBoxesChecked : this.Parent.m_htCheckBoxesUnchecked;
 			if(htDest.Contains(key))
 				cb = (Image)htDest[key];
@@ -166,8 +166,10 @@ namespace Renvaren.Controls.SmartGrid
 				//draw pixels inside checkbox
 				gTransparentImage.DrawImage(colorableImage, rc, rc.X, rc.Y, rc.Width, rc.Height, GraphicsUnit.Pixel, attrs);
 
-
-
+				gTransparentImage.Dispose();
+				gColorableImage.Dispose();
+				colorableImage.Dispose();
+				attrs.Dispose();
 				return transparentImage;
 			}else
 			if(backColor == Color.Black && foreColor != Color.Black)
@@ -190,6 +192,10 @@ namespace Renvaren.Controls.SmartGrid
 
 				gr1.DrawImage(newImage, rc, rc.X, rc.Y, rc.Width, rc.Height, GraphicsUnit.Pixel, attrs);
 
+				gr.Dispose();
+				gr1.Dispose();
+				newImage.Dispose();
+				attrs.Dispose();
 				return finalImg;
 			}
 			else
@@ -206,6 +212,7 @@ namespace Renvaren.Controls.SmartGrid
 
 					gr.FillRectangle(SmartGrid.GetBrush(backColor), rc);
 					gr.DrawImage(original, rc, rc.X, rc.Y, rc.Width, rc.Height, GraphicsUnit.Pixel, attrs);
+					gr.Dispose();
 				}
 
 				if(foreColor != Color.Black)
@@ -217,30 +224,36 @@ namespace Renvaren.Controls.SmartGrid
 					gr.FillRectangle(SmartGrid.GetBrush(foreColor), rc);
 					gr.DrawImage(newImage != null ? newImage : original, rc, rc.X, rc.Y, rc.Width, rc.Height, GraphicsUnit.Pixel, attrs);
 
+					gr.Dispose();
+					if(newImage != null)
+						newImage.Dispose();
+					attrs.Dispose();
 					return finalImage;
 				}
 				else
+				{
+					attrs.Dispose();
 					return newImage;
+				}
 			}
 		}
 		
 		/// <summary>
-		/// Components are joined without separators, so different colours can produce the same
-		/// string, and hash codes can collide as well; a collision returns a cached image with the
-		/// wrong colours.
+		/// Components are joined with separators and the string itself is the key, so every
+		/// colour pair has its own key.
 		/// </summary>
-		private int GetHashKey(Color foreColor, Color backColor)
+		private string GetHashKey(Color foreColor, Color backColor)
 		{
-			string keyString = foreColor.A.ToString() +
-				foreColor.R.ToString() + 
-				foreColor.G.ToString() + 
-				foreColor.B.ToString() +
-				backColor.A.ToString() +
-				backColor.R.ToString() + 
-				backColor.G.ToString() + 
+			string keyString = foreColor.A.ToString() + "," +
+				foreColor.R.ToString() + "," + 
+				foreColor.G.ToString() + "," + 
+				foreColor.B.ToString() + "," +
+				backColor.A.ToString() + "," +
+				backColor.R.ToString() + "," + 
+				backColor.G.ToString() + "," + 
 				backColor.B.ToString();
 
-			return keyString.GetHashCode();
+			return keyString;
 		}
 	}
 }

@@ -113,6 +113,12 @@ namespace Renvaren.Controls.SmartGrid
 		protected override void Dispose(bool disposing)
 		{
 			this.Parent = null;
+			// The image list and the editing control may outlive the column, so its handlers
+			// are taken off them.
+			if (m_ImageList != null)
+				m_ImageList.Disposed -= new EventHandler(OnDetachImageList);
+			if (m_EditingControl != null)
+				m_EditingControl.KeyDown -= new KeyEventHandler(CustomControl_KeyDown);
 			base.Dispose(disposing);
 		}
 
@@ -144,11 +150,12 @@ namespace Renvaren.Controls.SmartGrid
 			{
 				m_editMode = value;
 				// Auto mode hooks the custom control's KeyDown for arrow-key navigation; any other
-				// mode unhooks it. Setting Auto again adds the handler a second time.
+				// mode unhooks it. The handler is taken off first, so it is never added twice.
 				if(value == EditMode.Auto)
 				{
 					if(CellEditCustomControl != null)
 					{
+						CellEditCustomControl.KeyDown -= new KeyEventHandler(CustomControl_KeyDown);
 						CellEditCustomControl.KeyDown += new KeyEventHandler(CustomControl_KeyDown);
 					}
 				}
@@ -195,13 +202,15 @@ namespace Renvaren.Controls.SmartGrid
 			set
 			{
 				Control ctrl = m_EditingControl;
-				// A replaced control is removed from the grid; the new one is hidden until editing
-				// starts and is hooked for keys when the mode is Auto.
+				// A replaced control is removed from the grid and unhooked; the new one is hidden
+				// until editing starts and is hooked for keys when the mode is Auto.
 				if (ctrl != value)
 				{
 					m_EditingControl = value;
 					if (ctrl != null && Parent != null)
 						Parent.Controls.Remove(ctrl);
+					if (ctrl != null)
+						ctrl.KeyDown -= new KeyEventHandler(CustomControl_KeyDown);
 
 					if (value != null)
 					{

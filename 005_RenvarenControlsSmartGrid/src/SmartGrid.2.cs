@@ -460,8 +460,11 @@ namespace Renvaren.Controls.SmartGrid
 
 			if ( dpix != 96 || dpiy != 96 )
 			{
+				Image unscaledChecked = imgChecked, unscaledUnchecked = imgUnchecked;
 				imgChecked = ScaleImage( imgChecked, ( dpix / 96.0f ), ( dpiy / 96.0f ) );
 				imgUnchecked = ScaleImage( imgUnchecked, ( dpix / 96.0f ), ( dpiy / 96.0f ) );
+				unscaledChecked.Dispose();
+				unscaledUnchecked.Dispose();
 			}
 
 			ScaleDefaults( dpix, dpiy );

@@ -545,12 +545,13 @@ namespace Renvaren.Controls.SmartGrid
 			get { return m_bKeyNavigation; }
 			set
 			{
-				// A handler is added or removed on every set. Setting true twice attaches the key
-				// handler twice.
+				// A handler is added or removed on every set. It is taken off before it is added,
+				// so setting true twice attaches the key handler once.
 				m_bKeyNavigation = value;
 				
 				if ( m_bKeyNavigation )
 				{
+					EditingTextBox.KeyDown -= new KeyEventHandler( m_tb_KeyDown );
 					EditingTextBox.KeyDown += new KeyEventHandler( m_tb_KeyDown );
 				}
 				else

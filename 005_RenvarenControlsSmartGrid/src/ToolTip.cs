@@ -47,7 +47,8 @@ namespace Renvaren.Controls.SmartGrid
 			// the client area.
 			rc.Width -= 1;
 			rc.Height -= 1;
-			e.Graphics.DrawRectangle(new Pen(Color.Black), rc);
+			using (Pen pen = new Pen(Color.Black))
+				e.Graphics.DrawRectangle(pen, rc);
 
 			// Text starts 4 pixels in from the left and 2 down from the top, inside the border.
 			rc.X += 4;
