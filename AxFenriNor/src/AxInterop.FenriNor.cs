@@ -36,8 +36,7 @@ namespace AxFenriNor
             }
             // The control's int result is returned unchanged. No return code is turned into an
             // exception here, so callers must check it themselves.
-            int retVal = this.ocx.ConnectCom(portName, baudRate, flowControl);
-            return retVal;
+            return this.ocx.ConnectCom(portName, baudRate, flowControl);
         }
         public virtual int ConnectTcp(string ipAddress, short netSocket)
         {
@@ -45,8 +44,7 @@ namespace AxFenriNor
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("ConnectTcp", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int retVal = this.ocx.ConnectTcp(ipAddress, netSocket);
-            return retVal;
+            return this.ocx.ConnectTcp(ipAddress, netSocket);
         }
         public virtual int Disconnect()
         {
@@ -54,8 +52,7 @@ namespace AxFenriNor
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("Disconnect", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int retVal = this.ocx.Disconnect();
-            return retVal;
+            return this.ocx.Disconnect();
         }
         public virtual int Send(string command)
         {
@@ -63,8 +60,7 @@ namespace AxFenriNor
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("Send", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int retVal = this.ocx.Send(command);
-            return retVal;
+            return this.ocx.Send(command);
         }
         public virtual string Receive()
         {
@@ -72,8 +68,7 @@ namespace AxFenriNor
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("Receive", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string retVal = this.ocx.Receive();
-            return retVal;
+            return this.ocx.Receive();
         }
         public virtual int SendFrame(string requestId, string requestParams)
         {
@@ -81,8 +76,7 @@ namespace AxFenriNor
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("SendFrame", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int retVal = this.ocx.SendFrame(requestId, requestParams);
-            return retVal;
+            return this.ocx.SendFrame(requestId, requestParams);
         }
         public virtual string ReceiveFrame()
         {
@@ -90,8 +84,7 @@ namespace AxFenriNor
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("ReceiveFrame", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string retVal = this.ocx.ReceiveFrame();
-            return retVal;
+            return this.ocx.ReceiveFrame();
         }
         public virtual int SendFile(string fileName, int readOn)
         {
@@ -99,8 +92,7 @@ namespace AxFenriNor
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("SendFile", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int retVal = this.ocx.SendFile(fileName, readOn);
-            return retVal;
+            return this.ocx.SendFile(fileName, readOn);
         }
         public virtual string GetCRC(string request)
         {
@@ -108,8 +100,7 @@ namespace AxFenriNor
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetCRC", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string retVal = this.ocx.GetCRC(request);
-            return retVal;
+            return this.ocx.GetCRC(request);
         }
         public virtual string GetToken()
         {
@@ -117,8 +108,7 @@ namespace AxFenriNor
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetToken", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string retVal = this.ocx.GetToken();
-            return retVal;
+            return this.ocx.GetToken();
         }
         public virtual string CreateFrame(string requestId, string requestParams)
         {
@@ -126,8 +116,7 @@ namespace AxFenriNor
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("CreateFrame", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string retVal = this.ocx.CreateFrame(requestId, requestParams);
-            return retVal;
+            return this.ocx.CreateFrame(requestId, requestParams);
         }
         public virtual int LogBegin(int data_log, int entry_log)
         {
@@ -135,8 +124,7 @@ namespace AxFenriNor
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("LogBegin", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int retVal = this.ocx.LogBegin(data_log, entry_log);
-            return retVal;
+            return this.ocx.LogBegin(data_log, entry_log);
         }
         public virtual int LogEnd()
         {
@@ -144,8 +132,7 @@ namespace AxFenriNor
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("LogEnd", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int retVal = this.ocx.LogEnd();
-            return retVal;
+            return this.ocx.LogEnd();
         }
         public virtual string WaitForResponse(int timeout, int parser)
         {
@@ -155,8 +142,7 @@ namespace AxFenriNor
             }
             // timeout and parser go to the control as given. This wrapper checks no range for
             // either.
-            string retVal = this.ocx.WaitForResponse(timeout, parser);
-            return retVal;
+            return this.ocx.WaitForResponse(timeout, parser);
         }
         public virtual string GetParamValue(string command, string paramID)
         {
@@ -164,8 +150,7 @@ namespace AxFenriNor
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetParamValue", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string retVal = this.ocx.GetParamValue(command, paramID);
-            return retVal;
+            return this.ocx.GetParamValue(command, paramID);
         }
         public virtual string GetErrText(int errCode)
         {
@@ -173,8 +158,7 @@ namespace AxFenriNor
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetErrText", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string retVal = this.ocx.GetErrText(errCode);
-            return retVal;
+            return this.ocx.GetErrText(errCode);
         }
         public virtual void CleanUp()
         {
@@ -190,8 +174,7 @@ namespace AxFenriNor
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("FenriNorGetVersion", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            string retVal = this.ocx.FenriNorGetVersion();
-            return retVal;
+            return this.ocx.FenriNorGetVersion();
         }
         public virtual void AboutBox()
         {
