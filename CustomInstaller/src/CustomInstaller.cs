@@ -39,8 +39,7 @@ namespace CustomInstaller
 			base.Commit (savedState);
 
 			// Grab the location of ActiveSync.
-			Microsoft.Win32.RegistryKey rk = null;
-			rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\microsoft\\windows\\currentversion\\app paths\\ceappmgr.exe");
+			Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\microsoft\\windows\\currentversion\\app paths\\ceappmgr.exe");
 			// The message appears only when the key is absent. A key with no default value skips
 			// the launch silently.
 			if (rk != null) 
