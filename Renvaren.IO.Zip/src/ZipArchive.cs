@@ -923,7 +923,7 @@ namespace Renvaren.IO.Zip
 							this._CopyBlock(entry);
 							if ((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Extended) != 0)
 							{
-								this._WriteExtentedHeader(entry);
+								this._WriteExtendedHeader(entry);
 							}
 						}
 					}
@@ -1936,7 +1936,7 @@ namespace Renvaren.IO.Zip
 		/// </summary>
 		/// <param name="entry">Zip entry which would be written.</param>
 		/// <returns>Zip archive error.</returns>
-		private Internals.ZipArchiveError _WriteExtentedHeader(Internals.ZipFileEntry entry) 
+		private Internals.ZipArchiveError _WriteExtendedHeader(Internals.ZipFileEntry entry) 
 		{
 			Internals.ExtendedFileHeader ext = new Internals.ExtendedFileHeader();
 			ext.m_crc32 = entry.m_crc;

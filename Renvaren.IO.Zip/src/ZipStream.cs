@@ -45,7 +45,7 @@ namespace Renvaren.IO.Zip
 		long					m_initOffset;
 		long					m_parentOffset;
 		long					m_Length;
-		bool					m_knowLenght;
+		bool					m_knowLength;
 
 		bool					m_eof;		
 		uint					m_crc;
@@ -205,7 +205,7 @@ namespace Renvaren.IO.Zip
 				//for compatibility with zlib library
 				m_Deflater = new Deflater(m_zStream, level, ZipMethod.Deflated, -15,
 					/* DEF_MEM_LEVEL*/ 8, ZipStrategy.DefaultStrategy);
-				m_knowLenght = true;
+				m_knowLength = true;
 				m_Length = 0;
 			}
 			else
@@ -272,7 +272,7 @@ namespace Renvaren.IO.Zip
         public override long Length { get {
                 // Once SetLength or a Write has run, the tracked length wins over the parent
                 // stream length.
-                if (m_knowLenght)
+                if (m_knowLength)
                     return m_Length;
                 return m_parentStream.Length;
 
@@ -706,7 +706,7 @@ namespace Renvaren.IO.Zip
         public override void SetLength(long value)
         {
             m_Length = value;
-            m_knowLenght = true;
+            m_knowLength = true;
         }
         #endregion
 

@@ -55,7 +55,7 @@ namespace Renvaren.IO.Zip.Internals
 
 		internal Deflater(z_stream z, int level, ZipMethod method, int windowBits, int memLevel, ZipStrategy strategy)
 		{
-			if (level == (int)ZipCompresion.DefaultCompression)
+			if (level == (int)ZipCompression.DefaultCompression)
 				level = 6;
 			// A negative windowBits means raw deflate (no zlib header), the only format written
 			// here.

@@ -1,6 +1,6 @@
 namespace Renvaren.IO.Zip.Internals
 {
-    internal enum ZipCompresion
+    internal enum ZipCompression
     {
         NoCompression = 0,
         BestSpeed = 1,
