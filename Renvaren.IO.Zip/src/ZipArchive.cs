@@ -1818,7 +1818,7 @@ namespace Renvaren.IO.Zip
 			// Scans backwards for the end-of-central-directory signature. The fixed part of that
 			// record is 4 signature bytes plus 18 bytes, so the last possible start is Length -
 			// 22.
-			byte[] ctrLength = new byte[4];
+			byte[] signatureBytes = new byte[4];
 			int offset = 0;
 			int size = (int)this.m_parentStream.Length - 18 - 4;
 
@@ -1835,15 +1835,15 @@ namespace Renvaren.IO.Zip
 			for (int i = 0; i <= max; i++)
 			{
 				offset = (int)this.m_parentStream.Seek(size - i, SeekOrigin.Begin);				
-				long len = this.m_parentStream.Read(ctrLength, 0, 4);
+				long len = this.m_parentStream.Read(signatureBytes, 0, 4);
                 if( len != 4)
 				{
 					return Internals.ZipArchiveError.Read;
 				}
 				// The four bytes are assembled little-endian before being compared with the
 				// signature value.
-				int ctrPos = ctrLength[3] << 24 | ctrLength[2] << 16 | ctrLength[1] << 8 | ctrLength[0];
-				if (ctrPos == 0x06054b50)
+				int signature = signatureBytes[3] << 24 | signatureBytes[2] << 16 | signatureBytes[1] << 8 | signatureBytes[0];
+				if (signature == 0x06054b50)
 				{
 					if (rec.Read(this.m_parentStream) != 18)
 					{

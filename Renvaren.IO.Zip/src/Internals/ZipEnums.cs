@@ -96,9 +96,9 @@ namespace Renvaren.IO.Zip.Internals
     {
         Start,     // x: set up for LEN
         Len,       // i: get length/literal/eob next
-        LenNext,   // i: getting length extra
+        LenExt,    // i: getting length extra
         Dist,      // i: get distance next
-        DisText,   // i: getting distance extra
+        DistExt,   // i: getting distance extra
         Copy,      // o: copying bytes in window, waiting for space
         Lit,       // o: got literal, waiting for output space
         Wash,      // o: got eob, possibly still output waiting

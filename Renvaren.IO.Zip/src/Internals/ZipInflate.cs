@@ -629,7 +629,7 @@ namespace Renvaren.IO.Zip.Internals
                         {                // length
                             _codes._get = e & 15;
                             _codes.len = _codes.tree[tindex]._base;
-                            _codes.mode = InflateCodesMode.LenNext;
+                            _codes.mode = InflateCodesMode.LenExt;
                             break;
                         }
                         if ((e & 64) == 0)
@@ -647,7 +647,7 @@ namespace Renvaren.IO.Zip.Internals
                         r = ErrorState.DataError;
                         return LEAVE(z, ref b, ref k, ref n, ref p, ref q, ref r);
 
-                    case InflateCodesMode.LenNext:
+                    case InflateCodesMode.LenExt:
                         j = _codes._get;
                         if (!NEEDBITS((int)j, z, ref b, ref k, ref p, ref q, ref r, ref n))
                         {
@@ -674,7 +674,7 @@ namespace Renvaren.IO.Zip.Internals
 						{				// distance
 							_codes._get = e & 15;
 							_codes.dist = _codes.tree[tindex]._base;
-							_codes.mode = InflateCodesMode.DisText;
+							_codes.mode = InflateCodesMode.DistExt;
 							break;
 						}
 						if ((e & 64) == 0)
@@ -686,7 +686,7 @@ namespace Renvaren.IO.Zip.Internals
 						_codes.mode = InflateCodesMode.BadCode; 
 						r = ErrorState.DataError;
 						return LEAVE(z, ref b, ref k, ref n, ref p, ref q, ref r);
-					case InflateCodesMode.DisText:
+					case InflateCodesMode.DistExt:
 						j = _codes._get;
 						if (!NEEDBITS((int)j, z, ref b, ref k, ref p, ref q, ref r, ref n))
 						{
