@@ -247,7 +247,7 @@ namespace Renvaren.IO.Zip
 				// differ from the central directory's, and then positions the stream at the data.
 				this.m_parentStream.Seek(entry.m_offsetToLocalHeader, SeekOrigin.Begin);
 				lfh.Read(this.m_parentStream);
-				this.m_parentStream.Seek(entry.m_offsetToLocalHeader + 30 + lfh.m_nameLength + lfh.m_extraLength, SeekOrigin.Begin);
+				this.m_parentStream.Seek(entry.m_offsetToLocalHeader + Internals.LocalFileHeader.Size + lfh.m_nameLength + lfh.m_extraLength, SeekOrigin.Begin);
 				// With bit 3 set, the local header may carry zero sizes and CRC, so the values
 				// from the central directory are used instead.
 				if((lfh.m_flags & 0x00000008) != 0)
@@ -934,8 +934,7 @@ namespace Renvaren.IO.Zip
 						entry.m_offsetToLocalHeader += offsetDiff;
 						Internals.LocalFileHeader lfh = new Internals.LocalFileHeader();
 						this.m_parentStream.Seek(entry.m_offsetToLocalHeader, SeekOrigin.Begin);
-						// 30 is the size of the fixed part of a local file header.
-						if(lfh.Read(this.m_parentStream) != 30)
+						if(lfh.Read(this.m_parentStream) != Internals.LocalFileHeader.Size)
 						{
 							throw new IOException(Internals.ZipArchiveError.Read.ToString());
 						}
@@ -948,14 +947,14 @@ namespace Renvaren.IO.Zip
 							// removed entry's full size (header, name, extra, compressed data and
 							// descriptor) is then added to the gap.
 							this.m_parentStream.Seek(-diff, SeekOrigin.Current);
-							diff += (int)(30 + lfh.m_nameLength + lfh.m_extraLength + entry.m_compSize + ext);
+							diff += (int)(Internals.LocalFileHeader.Size + lfh.m_nameLength + lfh.m_extraLength + entry.m_compSize + ext);
 							this.m_zipEntries.RemoveAt(e);							
 							e--;
 						}
 						else
 						{
 							int from = entry.m_offsetToLocalHeader;
-							int count = (int)(30 + lfh.m_nameLength + lfh.m_extraLength + entry.m_compSize + ext);
+							int count = (int)(Internals.LocalFileHeader.Size + lfh.m_nameLength + lfh.m_extraLength + entry.m_compSize + ext);
 							// The entry's new home is its current position minus the bytes freed
 							// ahead of it.
 							entry.m_offsetToLocalHeader -= diff;
@@ -963,7 +962,7 @@ namespace Renvaren.IO.Zip
 							if(entry.bDirty == true)
 							{
 								int headerSize = this._GetEntryHeaderSize(entry);
-								int oldHeader = 30 + lfh.m_nameLength + lfh.m_extraLength;		
+								int oldHeader = Internals.LocalFileHeader.Size + lfh.m_nameLength + lfh.m_extraLength;		
 					
 								// A renamed entry may need a header of a different size. If the
 								// freed gap cannot absorb it, the remaining file is shifted up to
@@ -1797,11 +1796,11 @@ namespace Renvaren.IO.Zip
 		/// <returns>Zip archive error.</returns>
 		private Internals.ZipArchiveError _ReadCentralDirEntry(Internals.CentralDirectoryHeader cdir)
 		{					
-			if (cdir.Read(this.m_parentStream) != 46)
+			if (cdir.Read(this.m_parentStream) != Internals.CentralDirectoryHeader.Size)
 			{					
 				return Internals.ZipArchiveError.Read;
 			}
-			if (cdir.m_sig != 0x02014b50)
+			if (cdir.m_sig != Internals.Const.CENTRAL_DIRECTORY_SIGNATURE)
 			{	
 				return Internals.ZipArchiveError.InvalidSignature;
 			}
@@ -1820,7 +1819,7 @@ namespace Renvaren.IO.Zip
 			// 22.
 			byte[] signatureBytes = new byte[4];
 			int offset = 0;
-			int size = (int)this.m_parentStream.Length - 18 - 4;
+			int size = (int)this.m_parentStream.Length - Internals.EndDirectoryHeader.Size - 4;
 
             // A stream shorter than 22 bytes cannot hold the record. For an empty one NotFound
             // makes Initialize write a fresh one, which is how an empty file becomes an archive.
@@ -1843,9 +1842,9 @@ namespace Renvaren.IO.Zip
 				// The four bytes are assembled little-endian before being compared with the
 				// signature value.
 				int signature = signatureBytes[3] << 24 | signatureBytes[2] << 16 | signatureBytes[1] << 8 | signatureBytes[0];
-				if (signature == 0x06054b50)
+				if (signature == Internals.Const.END_CENTRAL_DIRECTORY_SIGNATURE)
 				{
-					if (rec.Read(this.m_parentStream) != 18)
+					if (rec.Read(this.m_parentStream) != Internals.EndDirectoryHeader.Size)
 					{
 						return Internals.ZipArchiveError.Read;
 					}
@@ -1953,9 +1952,9 @@ namespace Renvaren.IO.Zip
 		/// <returns>Zip entry header size.</returns>
         private int _GetEntryHeaderSize(Internals.ZipFileEntry entry)
 		{
-			// 30 is the fixed local header size, plus the name and extra field lengths, as the
-			// writers count them.
-			int length = 30;
+			// The fixed local header size, plus the name and extra field lengths, as the writers
+			// count them.
+			int length = Internals.LocalFileHeader.Size;
 			if (entry.m_fileName != null)
 			{
 				length += this._GetNameBytes(entry).Length;
