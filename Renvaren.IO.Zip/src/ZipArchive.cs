@@ -250,7 +250,7 @@ namespace Renvaren.IO.Zip
 				this.m_parentStream.Seek(entry.m_offsetToLocalHeader + Internals.LocalFileHeader.Size + lfh.m_nameLength + lfh.m_extraLength, SeekOrigin.Begin);
 				// With bit 3 set, the local header may carry zero sizes and CRC, so the values
 				// from the central directory are used instead.
-				if((lfh.m_flags & 0x00000008) != 0)
+				if((lfh.m_flags & Internals.Const.CENTRAL_DIR_FLAG_EXTENDED) != 0)
 				{
 					lfh.m_compSize = entry.m_compSize;
 					lfh.m_crc32 = entry.m_crc;
@@ -281,7 +281,7 @@ namespace Renvaren.IO.Zip
                 zStream = new ZipStream(this.m_parentStream, entry.m_fileName, ZipStreamMode.Read, isEncrypted ? password : "", (int)crc);
 				// Sets the uncompressed size, which the stream uses to know where the entry ends.
 				zStream.SetLength(lfh.m_size);
-				if (lfh.m_compMethod == 0)
+				if (lfh.m_compMethod == Internals.Const.Z_STORED)
 				{
 					zStream.UseHeader = false;
 				}
@@ -1562,24 +1562,24 @@ namespace Renvaren.IO.Zip
 			entry.m_compSize = cdir.m_compSize;
 			entry.m_crc = cdir.m_crc32;
 			entry.m_flags = Internals.ZipFileFlags.None;
-			// 0x10 is the directory bit in the DOS attribute byte of the external attributes.
-			isDir = (cdir.m_externalAttr & 0x00000010) == 0x00000010;
+			// The directory bit (0x10) is that of the DOS attribute byte in the external attributes.
+			isDir = (cdir.m_externalAttr & Internals.Const.FILE_ATTRIBUTE_DIRECTORY) == Internals.Const.FILE_ATTRIBUTE_DIRECTORY;
 			if(isDir == true)
 			{
 				entry.m_flags |= Internals.ZipFileFlags.ZipEntry_Directory;
 			}
 			// General purpose flag bit 0 marks encryption. Bit 3 marks that sizes and CRC follow
 			// the data in a trailing descriptor.
-			if ((cdir.m_flags & 0x0001) != 0)
+			if ((cdir.m_flags & Internals.Const.CENTRAL_DIR_FLAG_ENCRYPTED) != 0)
 			{
 				entry.m_flags |= Internals.ZipFileFlags.ZipEntry_Encrypted;
 			}
-			if ((cdir.m_flags & 0x0008) != 0)
+			if ((cdir.m_flags & Internals.Const.CENTRAL_DIR_FLAG_EXTENDED) != 0)
 			{
 				entry.m_flags |= Internals.ZipFileFlags.ZipEntry_Extended;
 			}
 			// Only method 8 counts as deflated. Every other method is treated as stored.
-			if (cdir.m_compMethod == 8)
+			if (cdir.m_compMethod == Internals.Const.Z_DEFLATED)
 			{
 				entry.m_flags |= Internals.ZipFileFlags.ZipEntry_Deflated;
 			}
@@ -1664,23 +1664,23 @@ namespace Renvaren.IO.Zip
 			cdir.m_externalAttr = 0;
 			if((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Directory) != 0)
 			{
-				cdir.m_externalAttr |= 0x00000010;
+				cdir.m_externalAttr |= Internals.Const.FILE_ATTRIBUTE_DIRECTORY;
 			}
 			if ((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Encrypted) != 0)
 			{
-				cdir.m_flags |= 0x0001;
+				cdir.m_flags |= Internals.Const.CENTRAL_DIR_FLAG_ENCRYPTED;
 			}
 			if ((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Extended) != 0)
 			{
-				cdir.m_flags |= 0x0008;
+				cdir.m_flags |= Internals.Const.CENTRAL_DIR_FLAG_EXTENDED;
 			}			
 			if ((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Deflated) != 0)
 			{
-				cdir.m_compMethod = 8;
+				cdir.m_compMethod = Internals.Const.Z_DEFLATED;
 			}
 			else
 			{
-				cdir.m_compMethod = 0;
+				cdir.m_compMethod = Internals.Const.Z_STORED;
 			}
 			if (entry.m_fileName == null)
 			{
@@ -1886,19 +1886,19 @@ namespace Renvaren.IO.Zip
 			lfh.m_flags = 0;			
 			if ((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Encrypted) != 0 )
 			{
-				lfh.m_flags |= 0x0001;
+				lfh.m_flags |= Internals.Const.CENTRAL_DIR_FLAG_ENCRYPTED;
 			}
 			if ((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Extended) != 0)
 			{
-				lfh.m_flags |= 0x0008;
+				lfh.m_flags |= Internals.Const.CENTRAL_DIR_FLAG_EXTENDED;
 			}
 			if ((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Deflated) != 0)
 			{
-				lfh.m_compMethod = 8;
+				lfh.m_compMethod = Internals.Const.Z_DEFLATED;
 			}
 			else
 			{
-				lfh.m_compMethod = 0;
+				lfh.m_compMethod = Internals.Const.Z_STORED;
 			}			
 			if (entry.m_fileName == null)
 			{

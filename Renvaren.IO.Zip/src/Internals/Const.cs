@@ -60,7 +60,7 @@ namespace Renvaren.IO.Zip.Internals
         /// Bit 0 and bit 3 of the general purpose flags; bit 3 (value 8) marks that an
         /// ExtendedFileHeader follows the data.
         /// </summary>
-        internal const uint CENTRAL_DIR_FLAG_ENCRYPTED = 1;
-        internal const uint CENTRAL_DIR_FLAG_EXTENDED = 8;
+        internal const ushort CENTRAL_DIR_FLAG_ENCRYPTED = 1;
+        internal const ushort CENTRAL_DIR_FLAG_EXTENDED = 8;
     }
 } // namespace Renvaren.IO.Zip.Internals
