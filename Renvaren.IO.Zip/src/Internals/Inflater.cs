@@ -19,7 +19,7 @@ namespace Renvaren.IO.Zip.Internals
 
 			// Window bits must be 8..15 after sign removal, so the window is 256 to 32768 bytes;
 			// 15 gives 1<<15 = 32768.
-			if (w < 8 || w > 15) 
+			if (w < 8 || w > Const.MAX_WBITS) 
 			{
 				Close(z);
 				throw new IOException("InfalteInit: Stream Error");

@@ -13,7 +13,7 @@ namespace Renvaren.IO.Zip.Internals
 		/// <summary>
 		/// single allocation for tree space
 		/// </summary>
-		internal inflate_huft[]        hufts              = new inflate_huft[1440];
+		internal inflate_huft[]        hufts              = new inflate_huft[Const.MANY];
 		/// <summary>
 		/// sliding window
 		/// </summary>
@@ -409,7 +409,7 @@ namespace Renvaren.IO.Zip.Internals
                                 blens[border[index++]] = (uint)(b & 7);
                                 DUMPBITS(3u, ref b, ref k);
                             }
-                            while (index < 19)
+                            while (index < Const.BL_CODES)
                             {
                                 blens[border[index++]] = 0;
                             }

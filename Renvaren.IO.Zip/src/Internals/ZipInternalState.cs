@@ -256,10 +256,10 @@ namespace Renvaren.IO.Zip.Internals
 		internal DeflateState()
 		{
 			//Bufs sizes are bases on the original buf sizes...
-			heap = new int[573];
+			heap = new int[Const.HEAP_SIZE];
 			bl_count = new ushort[16];
-			depth = new byte[573];
-			dyn_ltree = new Tree.CTData[573];
+			depth = new byte[Const.HEAP_SIZE];
+			dyn_ltree = new Tree.CTData[Const.HEAP_SIZE];
 			for(int i=0;i<dyn_ltree.Length;i++)
 				dyn_ltree[i] = new Tree.CTData();
 			dyn_dtree = new Tree.CTData[61];
