@@ -275,7 +275,7 @@ namespace Renvaren.IO.Zip
 				}
 				else
 				{
-					crc = (uint)this._DatetimeToMSDosTime(entry.m_modDate) << 16;
+					crc = this._DatetimeToMSDosTime(entry.m_modDate) << 16;
 				}
                 // The password applies only to an encrypted entry.
                 zStream = new ZipStream(this.m_parentStream, entry.m_fileName, ZipStreamMode.Read, isEncrypted ? password : "", (int)crc);
@@ -1595,7 +1595,7 @@ namespace Renvaren.IO.Zip
 					filename = null;
 					return Internals.ZipArchiveError.Read;
 				}
-				entry.m_fileName = Encoding.GetString(filename, 0, (int)cdir.m_nameLength);						
+				entry.m_fileName = Encoding.GetString(filename, 0, cdir.m_nameLength);						
 				// Names are kept internally with backslashes and no leading separator. A directory
 				// name also loses its trailing separator, which is the form _GetZipFileEntry
 				// compares against.
@@ -1641,7 +1641,7 @@ namespace Renvaren.IO.Zip
 					entry.m_comment = "";
 					return Internals.ZipArchiveError.Read;
 				}
-				entry.m_comment = Encoding.GetString(comment, 0, (int)cdir.m_commentLength);
+				entry.m_comment = Encoding.GetString(comment, 0, cdir.m_commentLength);
 			}
 			return Internals.ZipArchiveError.OK;
 		}

@@ -520,7 +520,7 @@ namespace Renvaren.IO.Zip.Internals
 				s.lookahead = 0;
 
 				// Emit a stored block if pending_buf will be full:
-				max_start = (long)s.block_start + max_block_size;
+				max_start = s.block_start + max_block_size;
 				if (s.strstart >= max_start)
 				{
 					s.lookahead = (uint)(s.strstart - max_start);

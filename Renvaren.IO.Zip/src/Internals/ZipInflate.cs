@@ -390,7 +390,7 @@ namespace Renvaren.IO.Zip.Internals
                             r = ErrorState.DataError;
                             return LEAVE(z, ref b, ref k, ref n, ref p, ref q, ref r);
                         }
-                        t = (uint)(258 + (t & 0x1f) + ((t >> 5) & 0x1f));
+                        t = 258 + (t & 0x1f) + ((t >> 5) & 0x1f);
                         blens = new uint[t];
 
                         DUMPBITS(14u, ref b, ref k);
@@ -406,7 +406,7 @@ namespace Renvaren.IO.Zip.Internals
                                 {
                                     return r;
                                 }
-                                blens[border[index++]] = (uint)(b & 7);
+                                blens[border[index++]] = b & 7;
                                 DUMPBITS(3u, ref b, ref k);
                             }
                             while (index < Const.BL_CODES)
@@ -445,7 +445,7 @@ namespace Renvaren.IO.Zip.Internals
                             }
 
 							h1 = tb[b & inflate_mask[t]];
-							i1 = (int)h1.Bits;
+							i1 = h1.Bits;
 							c = (int)h1._base;
 
 							if (c < 16)
@@ -458,7 +458,7 @@ namespace Renvaren.IO.Zip.Internals
 								i1 = c == 18 ? 7 : c - 14;
 								j1 = c == 18 ? 11 : 3;
 
-								if (!NEEDBITS((int)(i1 + h1.Bits), z, ref b, ref k, ref p, ref q, ref r, ref n))
+								if (!NEEDBITS(i1 + h1.Bits, z, ref b, ref k, ref p, ref q, ref r, ref n))
 								{
 									return r;
 								}
@@ -618,7 +618,7 @@ namespace Renvaren.IO.Zip.Internals
                         }
                         tindex = (int)(_codes.tree_index + (b & inflate_mask[(int)j]));
                         DUMPBITS(_codes.tree[tindex].Bits, ref b, ref k);
-                        e = (uint)(_codes.tree[tindex].Exop);
+                        e = _codes.tree[tindex].Exop;
                         if (e == 0)
                         {                // literal
                             _codes.lit = _codes.tree[tindex]._base;
@@ -669,7 +669,7 @@ namespace Renvaren.IO.Zip.Internals
 						}
 						tindex = (int)(_codes.tree_index + (b & inflate_mask[(int)j]));
 						DUMPBITS(_codes.tree[tindex].Bits, ref b, ref k);
-						e = (uint)(_codes.tree[tindex].Exop);
+						e = _codes.tree[tindex].Exop;
 						if ((e & 16) != 0)
 						{				// distance
 							_codes._get = e & 15;
