@@ -1834,8 +1834,7 @@ namespace Renvaren.IO.Zip
 			for (int i = 0; i <= max; i++)
 			{
 				offset = (int)this.m_parentStream.Seek(size - i, SeekOrigin.Begin);				
-				long len = this.m_parentStream.Read(signatureBytes, 0, 4);
-                if( len != 4)
+				if (this.m_parentStream.Read(signatureBytes, 0, 4) != 4)
 				{
 					return Internals.ZipArchiveError.Read;
 				}
@@ -2178,7 +2177,7 @@ namespace Renvaren.IO.Zip
 						{
 							// fc is '\0' only when the filter is exhausted, so a match requires
 							// both the name and the filter to end together.
-							return fc == '\0' ? true : false;
+							return fc == '\0';
 						}
 						char nc = name[name_pos++];
 						if (nc == fc)
@@ -2218,8 +2217,7 @@ namespace Renvaren.IO.Zip
 			{
 				return true;
 			}
-			bool ret = this._FilterRecursive(name, 0, filter, 0, false);
-			return ret;
+			return this._FilterRecursive(name, 0, filter, 0, false);
 		}
 
 		/// <summary>

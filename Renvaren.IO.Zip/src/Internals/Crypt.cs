@@ -60,10 +60,9 @@ namespace Renvaren.IO.Zip.Internals
 		//=============================================================================
 		internal void CryptBuffer(byte[] buf, int size, bool bEncrypt)
 		{
-			int size_ = size;
 			int index=0;
 			
-			while(size_-- > 0)
+			while(size-- > 0)
 			{
 				ushort temp = (ushort)(this.keys[2] | 2);
 				byte skey = (byte)((temp * (temp^1)) >> 8);
