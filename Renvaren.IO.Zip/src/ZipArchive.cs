@@ -2079,8 +2079,8 @@ namespace Renvaren.IO.Zip
 			{
 				return new DateTime();
 			} 
-			// The reverse of the packing above. The seconds field is doubled, so odd seconds are
-			// lost in a round trip.
+			// The reverse of the packing in _DatetimeToMSDosTime, which follows. The seconds field is
+			// doubled, so odd seconds are lost in a round trip.
 			return new DateTime((((int)dosDateTime >> 25) & 0x7F) + 1980, ((int)dosDateTime >> 21) & 0x0F, ((int)dosDateTime >> 16) & 0x1F,
 						((int)dosDateTime >> 11) & 0x1F, ((int)dosDateTime >> 5) & 0x3F, ((int)dosDateTime & 0x1F) * 2 );
 		}

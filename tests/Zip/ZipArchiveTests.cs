@@ -8,7 +8,7 @@ using Sic = System.IO.Compression;
 
 namespace Renvaren.Tests.Zip
 {
-    /// <summary>The archive jobs: add, list, entry info, extract, edit, password, progress, errors.</summary>
+    /// <summary>What the archive does: add, list, entry info, extract, edit, password, progress, errors.</summary>
     public class ZipArchiveTests
     {
         static string[] Sorted(IEnumerable<string> names)
