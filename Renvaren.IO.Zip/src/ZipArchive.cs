@@ -247,10 +247,10 @@ namespace Renvaren.IO.Zip
 				// differ from the central directory's, and then positions the stream at the data.
 				this.m_parentStream.Seek(entry.m_offsetToLocalHeader, SeekOrigin.Begin);
 				lfh.Read(this.m_parentStream);
-				this.m_parentStream.Seek(entry.m_offsetToLocalHeader + 30 + lfh.m_nameLength + lfh.m_extraLength, SeekOrigin.Begin);
+				this.m_parentStream.Seek(entry.m_offsetToLocalHeader + Internals.LocalFileHeader.Size + lfh.m_nameLength + lfh.m_extraLength, SeekOrigin.Begin);
 				// With bit 3 set, the local header may carry zero sizes and CRC, so the values
 				// from the central directory are used instead.
-				if((lfh.m_flags & 0x00000008) != 0)
+				if((lfh.m_flags & Internals.Const.CENTRAL_DIR_FLAG_EXTENDED) != 0)
 				{
 					lfh.m_compSize = entry.m_compSize;
 					lfh.m_crc32 = entry.m_crc;
@@ -275,13 +275,13 @@ namespace Renvaren.IO.Zip
 				}
 				else
 				{
-					crc = (uint)this._DatetimeToMSDosTime(entry.m_modDate) << 16;
+					crc = this._DatetimeToMSDosTime(entry.m_modDate) << 16;
 				}
                 // The password applies only to an encrypted entry.
                 zStream = new ZipStream(this.m_parentStream, entry.m_fileName, ZipStreamMode.Read, isEncrypted ? password : "", (int)crc);
 				// Sets the uncompressed size, which the stream uses to know where the entry ends.
 				zStream.SetLength(lfh.m_size);
-				if (lfh.m_compMethod == 0)
+				if (lfh.m_compMethod == Internals.Const.Z_STORED)
 				{
 					zStream.UseHeader = false;
 				}
@@ -923,7 +923,7 @@ namespace Renvaren.IO.Zip
 							this._CopyBlock(entry);
 							if ((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Extended) != 0)
 							{
-								this._WriteExtentedHeader(entry);
+								this._WriteExtendedHeader(entry);
 							}
 						}
 					}
@@ -934,8 +934,7 @@ namespace Renvaren.IO.Zip
 						entry.m_offsetToLocalHeader += offsetDiff;
 						Internals.LocalFileHeader lfh = new Internals.LocalFileHeader();
 						this.m_parentStream.Seek(entry.m_offsetToLocalHeader, SeekOrigin.Begin);
-						// 30 is the size of the fixed part of a local file header.
-						if(lfh.Read(this.m_parentStream) != 30)
+						if(lfh.Read(this.m_parentStream) != Internals.LocalFileHeader.Size)
 						{
 							throw new IOException(Internals.ZipArchiveError.Read.ToString());
 						}
@@ -948,14 +947,14 @@ namespace Renvaren.IO.Zip
 							// removed entry's full size (header, name, extra, compressed data and
 							// descriptor) is then added to the gap.
 							this.m_parentStream.Seek(-diff, SeekOrigin.Current);
-							diff += (int)(30 + lfh.m_nameLength + lfh.m_extraLength + entry.m_compSize + ext);
+							diff += (int)(Internals.LocalFileHeader.Size + lfh.m_nameLength + lfh.m_extraLength + entry.m_compSize + ext);
 							this.m_zipEntries.RemoveAt(e);							
 							e--;
 						}
 						else
 						{
 							int from = entry.m_offsetToLocalHeader;
-							int count = (int)(30 + lfh.m_nameLength + lfh.m_extraLength + entry.m_compSize + ext);
+							int count = (int)(Internals.LocalFileHeader.Size + lfh.m_nameLength + lfh.m_extraLength + entry.m_compSize + ext);
 							// The entry's new home is its current position minus the bytes freed
 							// ahead of it.
 							entry.m_offsetToLocalHeader -= diff;
@@ -963,7 +962,7 @@ namespace Renvaren.IO.Zip
 							if(entry.bDirty == true)
 							{
 								int headerSize = this._GetEntryHeaderSize(entry);
-								int oldHeader = 30 + lfh.m_nameLength + lfh.m_extraLength;		
+								int oldHeader = Internals.LocalFileHeader.Size + lfh.m_nameLength + lfh.m_extraLength;		
 					
 								// A renamed entry may need a header of a different size. If the
 								// freed gap cannot absorb it, the remaining file is shifted up to
@@ -1563,24 +1562,24 @@ namespace Renvaren.IO.Zip
 			entry.m_compSize = cdir.m_compSize;
 			entry.m_crc = cdir.m_crc32;
 			entry.m_flags = Internals.ZipFileFlags.None;
-			// 0x10 is the directory bit in the DOS attribute byte of the external attributes.
-			isDir = (cdir.m_externalAttr & 0x00000010) == 0x00000010;
+			// The directory bit (0x10) is that of the DOS attribute byte in the external attributes.
+			isDir = (cdir.m_externalAttr & Internals.Const.FILE_ATTRIBUTE_DIRECTORY) == Internals.Const.FILE_ATTRIBUTE_DIRECTORY;
 			if(isDir == true)
 			{
 				entry.m_flags |= Internals.ZipFileFlags.ZipEntry_Directory;
 			}
 			// General purpose flag bit 0 marks encryption. Bit 3 marks that sizes and CRC follow
 			// the data in a trailing descriptor.
-			if ((cdir.m_flags & 0x0001) != 0)
+			if ((cdir.m_flags & Internals.Const.CENTRAL_DIR_FLAG_ENCRYPTED) != 0)
 			{
 				entry.m_flags |= Internals.ZipFileFlags.ZipEntry_Encrypted;
 			}
-			if ((cdir.m_flags & 0x0008) != 0)
+			if ((cdir.m_flags & Internals.Const.CENTRAL_DIR_FLAG_EXTENDED) != 0)
 			{
 				entry.m_flags |= Internals.ZipFileFlags.ZipEntry_Extended;
 			}
 			// Only method 8 counts as deflated. Every other method is treated as stored.
-			if (cdir.m_compMethod == 8)
+			if (cdir.m_compMethod == Internals.Const.Z_DEFLATED)
 			{
 				entry.m_flags |= Internals.ZipFileFlags.ZipEntry_Deflated;
 			}
@@ -1596,7 +1595,7 @@ namespace Renvaren.IO.Zip
 					filename = null;
 					return Internals.ZipArchiveError.Read;
 				}
-				entry.m_fileName = Encoding.GetString(filename, 0, (int)cdir.m_nameLength);						
+				entry.m_fileName = Encoding.GetString(filename, 0, cdir.m_nameLength);						
 				// Names are kept internally with backslashes and no leading separator. A directory
 				// name also loses its trailing separator, which is the form _GetZipFileEntry
 				// compares against.
@@ -1642,7 +1641,7 @@ namespace Renvaren.IO.Zip
 					entry.m_comment = "";
 					return Internals.ZipArchiveError.Read;
 				}
-				entry.m_comment = Encoding.GetString(comment, 0, (int)cdir.m_commentLength);
+				entry.m_comment = Encoding.GetString(comment, 0, cdir.m_commentLength);
 			}
 			return Internals.ZipArchiveError.OK;
 		}
@@ -1665,23 +1664,23 @@ namespace Renvaren.IO.Zip
 			cdir.m_externalAttr = 0;
 			if((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Directory) != 0)
 			{
-				cdir.m_externalAttr |= 0x00000010;
+				cdir.m_externalAttr |= Internals.Const.FILE_ATTRIBUTE_DIRECTORY;
 			}
 			if ((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Encrypted) != 0)
 			{
-				cdir.m_flags |= 0x0001;
+				cdir.m_flags |= Internals.Const.CENTRAL_DIR_FLAG_ENCRYPTED;
 			}
 			if ((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Extended) != 0)
 			{
-				cdir.m_flags |= 0x0008;
+				cdir.m_flags |= Internals.Const.CENTRAL_DIR_FLAG_EXTENDED;
 			}			
 			if ((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Deflated) != 0)
 			{
-				cdir.m_compMethod = 8;
+				cdir.m_compMethod = Internals.Const.Z_DEFLATED;
 			}
 			else
 			{
-				cdir.m_compMethod = 0;
+				cdir.m_compMethod = Internals.Const.Z_STORED;
 			}
 			if (entry.m_fileName == null)
 			{
@@ -1797,11 +1796,11 @@ namespace Renvaren.IO.Zip
 		/// <returns>Zip archive error.</returns>
 		private Internals.ZipArchiveError _ReadCentralDirEntry(Internals.CentralDirectoryHeader cdir)
 		{					
-			if (cdir.Read(this.m_parentStream) != 46)
+			if (cdir.Read(this.m_parentStream) != Internals.CentralDirectoryHeader.Size)
 			{					
 				return Internals.ZipArchiveError.Read;
 			}
-			if (cdir.m_sig != 0x02014b50)
+			if (cdir.m_sig != Internals.Const.CENTRAL_DIRECTORY_SIGNATURE)
 			{	
 				return Internals.ZipArchiveError.InvalidSignature;
 			}
@@ -1818,9 +1817,9 @@ namespace Renvaren.IO.Zip
 			// Scans backwards for the end-of-central-directory signature. The fixed part of that
 			// record is 4 signature bytes plus 18 bytes, so the last possible start is Length -
 			// 22.
-			byte[] ctrLength = new byte[4];
+			byte[] signatureBytes = new byte[4];
 			int offset = 0;
-			int size = (int)this.m_parentStream.Length - 18 - 4;
+			int size = (int)this.m_parentStream.Length - Internals.EndDirectoryHeader.Size - 4;
 
             // A stream shorter than 22 bytes cannot hold the record. For an empty one NotFound
             // makes Initialize write a fresh one, which is how an empty file becomes an archive.
@@ -1835,17 +1834,16 @@ namespace Renvaren.IO.Zip
 			for (int i = 0; i <= max; i++)
 			{
 				offset = (int)this.m_parentStream.Seek(size - i, SeekOrigin.Begin);				
-				long len = this.m_parentStream.Read(ctrLength, 0, 4);
-                if( len != 4)
+				if (this.m_parentStream.Read(signatureBytes, 0, 4) != 4)
 				{
 					return Internals.ZipArchiveError.Read;
 				}
 				// The four bytes are assembled little-endian before being compared with the
 				// signature value.
-				int ctrPos = ctrLength[3] << 24 | ctrLength[2] << 16 | ctrLength[1] << 8 | ctrLength[0];
-				if (ctrPos == 0x06054b50)
+				int signature = signatureBytes[3] << 24 | signatureBytes[2] << 16 | signatureBytes[1] << 8 | signatureBytes[0];
+				if (signature == Internals.Const.END_CENTRAL_DIRECTORY_SIGNATURE)
 				{
-					if (rec.Read(this.m_parentStream) != 18)
+					if (rec.Read(this.m_parentStream) != Internals.EndDirectoryHeader.Size)
 					{
 						return Internals.ZipArchiveError.Read;
 					}
@@ -1887,19 +1885,19 @@ namespace Renvaren.IO.Zip
 			lfh.m_flags = 0;			
 			if ((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Encrypted) != 0 )
 			{
-				lfh.m_flags |= 0x0001;
+				lfh.m_flags |= Internals.Const.CENTRAL_DIR_FLAG_ENCRYPTED;
 			}
 			if ((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Extended) != 0)
 			{
-				lfh.m_flags |= 0x0008;
+				lfh.m_flags |= Internals.Const.CENTRAL_DIR_FLAG_EXTENDED;
 			}
 			if ((entry.m_flags & Internals.ZipFileFlags.ZipEntry_Deflated) != 0)
 			{
-				lfh.m_compMethod = 8;
+				lfh.m_compMethod = Internals.Const.Z_DEFLATED;
 			}
 			else
 			{
-				lfh.m_compMethod = 0;
+				lfh.m_compMethod = Internals.Const.Z_STORED;
 			}			
 			if (entry.m_fileName == null)
 			{
@@ -1936,7 +1934,7 @@ namespace Renvaren.IO.Zip
 		/// </summary>
 		/// <param name="entry">Zip entry which would be written.</param>
 		/// <returns>Zip archive error.</returns>
-		private Internals.ZipArchiveError _WriteExtentedHeader(Internals.ZipFileEntry entry) 
+		private Internals.ZipArchiveError _WriteExtendedHeader(Internals.ZipFileEntry entry) 
 		{
 			Internals.ExtendedFileHeader ext = new Internals.ExtendedFileHeader();
 			ext.m_crc32 = entry.m_crc;
@@ -1953,9 +1951,9 @@ namespace Renvaren.IO.Zip
 		/// <returns>Zip entry header size.</returns>
         private int _GetEntryHeaderSize(Internals.ZipFileEntry entry)
 		{
-			// 30 is the fixed local header size, plus the name and extra field lengths, as the
-			// writers count them.
-			int length = 30;
+			// The fixed local header size, plus the name and extra field lengths, as the writers
+			// count them.
+			int length = Internals.LocalFileHeader.Size;
 			if (entry.m_fileName != null)
 			{
 				length += this._GetNameBytes(entry).Length;
@@ -2081,8 +2079,8 @@ namespace Renvaren.IO.Zip
 			{
 				return new DateTime();
 			} 
-			// The reverse of the packing above. The seconds field is doubled, so odd seconds are
-			// lost in a round trip.
+			// The reverse of the packing in _DatetimeToMSDosTime, which follows. The seconds field is
+			// doubled, so odd seconds are lost in a round trip.
 			return new DateTime((((int)dosDateTime >> 25) & 0x7F) + 1980, ((int)dosDateTime >> 21) & 0x0F, ((int)dosDateTime >> 16) & 0x1F,
 						((int)dosDateTime >> 11) & 0x1F, ((int)dosDateTime >> 5) & 0x3F, ((int)dosDateTime & 0x1F) * 2 );
 		}
@@ -2179,7 +2177,7 @@ namespace Renvaren.IO.Zip
 						{
 							// fc is '\0' only when the filter is exhausted, so a match requires
 							// both the name and the filter to end together.
-							return fc == '\0' ? true : false;
+							return fc == '\0';
 						}
 						char nc = name[name_pos++];
 						if (nc == fc)
@@ -2219,8 +2217,7 @@ namespace Renvaren.IO.Zip
 			{
 				return true;
 			}
-			bool ret = this._FilterRecursive(name, 0, filter, 0, false);
-			return ret;
+			return this._FilterRecursive(name, 0, filter, 0, false);
 		}
 
 		/// <summary>

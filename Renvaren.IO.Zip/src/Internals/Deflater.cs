@@ -55,7 +55,7 @@ namespace Renvaren.IO.Zip.Internals
 
 		internal Deflater(z_stream z, int level, ZipMethod method, int windowBits, int memLevel, ZipStrategy strategy)
 		{
-			if (level == (int)ZipCompresion.DefaultCompression)
+			if (level == (int)ZipCompression.DefaultCompression)
 				level = 6;
 			// A negative windowBits means raw deflate (no zlib header), the only format written
 			// here.
@@ -520,7 +520,7 @@ namespace Renvaren.IO.Zip.Internals
 				s.lookahead = 0;
 
 				// Emit a stored block if pending_buf will be full:
-				max_start = (long)s.block_start + max_block_size;
+				max_start = s.block_start + max_block_size;
 				if (s.strstart >= max_start)
 				{
 					s.lookahead = (uint)(s.strstart - max_start);
