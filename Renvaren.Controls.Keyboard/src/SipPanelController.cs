@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace Renvaren.Controls.Keyboard
 {
-    internal class SipController2
+    internal class SipPanelController
     {
         private const uint SIPF_OFF = 0x00000000;
         private const uint SIPF_ON = 0x00000001;
