@@ -867,7 +867,7 @@ namespace Renvaren.Controls.Keyboard
                 // file is read.
                 reader.XmlResolver = null;
                 reader.WhitespaceHandling = WhitespaceHandling.None;
-                LoadXml((XmlReader)reader);
+                LoadXml(reader);
             }
             finally
             {
@@ -916,7 +916,7 @@ namespace Renvaren.Controls.Keyboard
                 reader = new XmlTextReader(location);
                 reader.XmlResolver = null;
                 reader.WhitespaceHandling = WhitespaceHandling.None;
-                LoadXml((XmlReader)reader);
+                LoadXml(reader);
             }
             finally
             {

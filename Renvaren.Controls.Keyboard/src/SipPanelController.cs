@@ -17,7 +17,7 @@ namespace Renvaren.Controls.Keyboard
         /// </summary>
         private void ShowSIP(bool isShow)
         {
-            SipShowIM((uint)(isShow ? SIPF_ON : SIPF_OFF));
+            SipShowIM(isShow ? SIPF_ON : SIPF_OFF);
         }
 
         private bool sipEnabled = true;
