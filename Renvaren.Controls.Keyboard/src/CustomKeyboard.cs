@@ -789,7 +789,7 @@ namespace Renvaren.Controls.Keyboard
 		{
 			for (int i=0; i<FunctionKeys.m_FunctionKeys.Length; i++)
 			{
-				if(FunctionKeys.m_FunctionKeys[i] == aLetter)
+				if((uint)FunctionKeys.m_FunctionKeys[i] == aLetter)
 				{
 					return false;
 				}

@@ -1,5 +1,7 @@
 namespace Renvaren.Controls.Keyboard
 {
+	using System.Windows.Forms;
+
 	/// <summary>
 	/// Key codes that get no WM_CHAR: their virtual-key codes would read as printable characters
 	/// (Delete 46 is '.', Left 37 is '%', F1 112 is 'p'). Back, Tab, Enter and Escape are not
@@ -7,16 +9,16 @@ namespace Renvaren.Controls.Keyboard
 	/// </summary>
 	internal static class FunctionKeys
 	{
-		internal static uint[] m_FunctionKeys = new uint[]
+		internal static Keys[] m_FunctionKeys = new Keys[]
 		{
-			16, 17, 18, 19, 20,                         // Shift, Control, Menu, Pause, Capital
-			33, 34, 35, 36, 37, 38, 39, 40,             // PageUp, PageDown, End, Home, Left, Up, Right, Down
-			41, 42, 43, 44, 45, 46, 47,                 // Select, Print, Execute, PrintScreen, Insert, Delete, Help
-			91, 92, 93,                                 // LWin, RWin, Apps
-			112, 113, 114, 115, 116, 117, 118, 119,     // F1 - F8
-			120, 121, 122, 123, 124, 125, 126, 127,     // F9 - F16
-			128, 129, 130, 131, 132, 133, 134, 135,     // F17 - F24
-			144, 145                                    // NumLock, Scroll
+			Keys.ShiftKey, Keys.ControlKey, Keys.Menu, Keys.Pause, Keys.Capital,
+			Keys.PageUp, Keys.PageDown, Keys.End, Keys.Home, Keys.Left, Keys.Up, Keys.Right, Keys.Down,
+			Keys.Select, Keys.Print, Keys.Execute, Keys.PrintScreen, Keys.Insert, Keys.Delete, Keys.Help,
+			Keys.LWin, Keys.RWin, Keys.Apps,
+			Keys.F1, Keys.F2, Keys.F3, Keys.F4, Keys.F5, Keys.F6, Keys.F7, Keys.F8,
+			Keys.F9, Keys.F10, Keys.F11, Keys.F12, Keys.F13, Keys.F14, Keys.F15, Keys.F16,
+			Keys.F17, Keys.F18, Keys.F19, Keys.F20, Keys.F21, Keys.F22, Keys.F23, Keys.F24,
+			Keys.NumLock, Keys.Scroll
 		};
 	}
 }
