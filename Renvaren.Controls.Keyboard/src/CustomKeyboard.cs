@@ -476,13 +476,13 @@ namespace Renvaren.Controls.Keyboard
 			// Only a valid index resizes the control; otherwise the current size stays as it is.
 			if (ActiveLayoutIndex < m_Keyboard.Count && ActiveLayoutIndex >= 0)
 			{
-				Layout aKeyboard = m_Keyboard[ActiveLayoutIndex];
+				Layout aLayout = m_Keyboard[ActiveLayoutIndex];
 				
 				this.SuspendLayout();
 
 				//set size and width
-                Width = aKeyboard.Width;
-                Height = aKeyboard.Height;
+                Width = aLayout.Width;
+                Height = aLayout.Height;
 				this.ResumeLayout();
 			}
 		}
@@ -655,10 +655,10 @@ namespace Renvaren.Controls.Keyboard
 				//draw current keyboard
 				if (m_activeLayout >= 0 && m_activeLayout < m_Keyboard.Count)
 				{
-					Layout aKeyboard=m_Keyboard[m_activeLayout];
-					if (aKeyboard != null)
+					Layout aLayout=m_Keyboard[m_activeLayout];
+					if (aLayout != null)
 					{
-						aKeyboard.Draw(gr, aRect, changedKeys);
+						aLayout.Draw(gr, aRect, changedKeys);
 						return;
 					}
 				}
@@ -681,10 +681,10 @@ namespace Renvaren.Controls.Keyboard
 			KeyDescriptor aKey = null;
 			if (m_activeLayout >= 0 && m_activeLayout < m_Keyboard.Count)
 			{
-				Layout aKeyboard=m_Keyboard[m_activeLayout];
-				if (aKeyboard != null)
+				Layout aLayout=m_Keyboard[m_activeLayout];
+				if (aLayout != null)
 				{
-					aKey = aKeyboard.OnMouseDown(e);
+					aKey = aLayout.OnMouseDown(e);
 				}
 			}
 			if (aKey != null)
@@ -706,10 +706,10 @@ namespace Renvaren.Controls.Keyboard
 			KeyDescriptor aKey=null;
 			if (m_activeLayout>=0 && m_activeLayout<m_Keyboard.Count)
 			{
-				Layout aKeyboard=m_Keyboard[m_activeLayout];
-				if (aKeyboard!=null)
+				Layout aLayout=m_Keyboard[m_activeLayout];
+				if (aLayout!=null)
 				{
-					aKey=aKeyboard.OnMouseUp(e);
+					aKey=aLayout.OnMouseUp(e);
 				}
 			}
 			if (aKey != null)
