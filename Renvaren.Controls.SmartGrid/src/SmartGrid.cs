@@ -3921,7 +3921,7 @@ namespace Renvaren.Controls.SmartGrid
 			int iScrollDifH = m_scrollDifH;
 			if ( m_bCountTopMostRowIndex )
 			{
-				CountTopmostRowIndex2();
+				CountTopmostRowIndexFromStart();
 			}
 			if ( TopmostRowIndexInternal < Rows.Count )
 			{
@@ -3980,7 +3980,7 @@ namespace Renvaren.Controls.SmartGrid
 		/// rows from the start. ScrollVPos counts visible rows only, so hidden rows are skipped
 		/// through GetNextVisibleRowIndex.
 		/// </summary>
-		private void CountTopmostRowIndex2()
+		private void CountTopmostRowIndexFromStart()
 		{
 			int nDocked = DockedRows;
 			TopmostRowIndexInternal = -1;
