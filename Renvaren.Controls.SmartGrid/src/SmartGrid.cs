@@ -116,7 +116,7 @@ namespace Renvaren.Controls.SmartGrid
 		private int															m_cDockedCols;				// If cDockedCols is 0 then all the columns are scrolled else leftmost ones are not scrolled
 		private int															m_cDockedRows;				// If cDockedRows is 0 then all the rows are scrolled else topmost ones are not..., topmostRowIndex must be 0
 		private int															m_lastHMaximum;
-		private int															s_scrollLastH;
+		private int															m_scrollLastH;
 	
 		// collections
 		private ColumnCollection											m_colColumns;
@@ -4441,7 +4441,7 @@ namespace Renvaren.Controls.SmartGrid
 			}
 
 			ScrollHPos = value;
-			s_scrollLastH = m_hScrollBar.Value;
+			m_scrollLastH = m_hScrollBar.Value;
 			m_bHScrollBarNeedsUpdating = false;
 			// Updating the horizontal range can change whether the horizontal bar is visible,
 			// which changes the height available to the vertical bar.
@@ -4521,8 +4521,8 @@ namespace Renvaren.Controls.SmartGrid
 				e.Edge |= ScrollEdge.Right;
 			}
 
-			SetChangeScroll( ( iPos - s_scrollLastH ), 0 );
-			s_scrollLastH = iPos;
+			SetChangeScroll( ( iPos - m_scrollLastH ), 0 );
+			m_scrollLastH = iPos;
 		}
 
 		/// <summary>
