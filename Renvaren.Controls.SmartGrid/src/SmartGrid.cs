@@ -3528,7 +3528,7 @@ namespace Renvaren.Controls.SmartGrid
 		private void DrawTextBox()
 		{
 			Cell c = SelectedCell;
-			int iFirstDockedExceptId = DockedColumns;
+			int iFirstUndockedColumn = DockedColumns;
 			if ( c.ColumnIndex >= 0 && c.RowIndex >= 0 && ( c.Column.CellEdit == CellEditType.TextBox ) )
 			{
 				Rectangle rect;
@@ -3544,9 +3544,9 @@ namespace Renvaren.Controls.SmartGrid
 				else
 				{
 					rect = new Rectangle( c.X - 1, c.Y - 1, c.Width, c.Height );
-					if ( iFirstDockedExceptId > 0 && c.ColumnIndex >= iFirstDockedExceptId )
+					if ( iFirstUndockedColumn > 0 && c.ColumnIndex >= iFirstUndockedColumn )
 					{
-						Cell cDocked = Cells[c.RowIndex, iFirstDockedExceptId - 1];
+						Cell cDocked = Cells[c.RowIndex, iFirstUndockedColumn - 1];
 						if ( ( cDocked.X + cDocked.Width ) > c.X )
 						{
 							rect.Width -= cDocked.X + cDocked.Width - rect.X;
@@ -3593,7 +3593,7 @@ namespace Renvaren.Controls.SmartGrid
 		private void DrawControl( Control control )
 		{
 			Cell c = Cells[m_nEditedRow, m_nEditedColumn];
-			int iFirstDockedExceptId = DockedColumns;
+			int iFirstUndockedColumn = DockedColumns;
 			if ( c.ColumnIndex >= 0 && c.RowIndex >= 0 && ( c.Column.CellEdit == CellEditType.Custom ) )
 			{
 				Rectangle rect;
@@ -3607,9 +3607,9 @@ namespace Renvaren.Controls.SmartGrid
 				else
 				{
 					rect = new Rectangle( c.X - 1, c.Y - 1, c.Width + 1, c.Height + 1 );
-					if ( iFirstDockedExceptId > 0 && c.ColumnIndex >= iFirstDockedExceptId )
+					if ( iFirstUndockedColumn > 0 && c.ColumnIndex >= iFirstUndockedColumn )
 					{
-						Cell cDocked = Cells[c.RowIndex, iFirstDockedExceptId - 1];
+						Cell cDocked = Cells[c.RowIndex, iFirstUndockedColumn - 1];
 						if ( ( cDocked.X + cDocked.Width ) > c.X )
 						{
 							rect.Width -= cDocked.X + cDocked.Width - rect.X;
