@@ -629,8 +629,8 @@ namespace Renvaren.Controls.SmartGrid
 			for(; j < nColumnCount; ++j)
 			{
 				int xStart = m_Cells[i, j].X;
-				int xEnd = m_Cells[i, j].Width;
-				if(xStart <= x && xStart + xEnd > x)
+				int width = m_Cells[i, j].Width;
+				if(xStart <= x && xStart + width > x)
 					return m_Cells[i, j];
 			}
 			return null;
