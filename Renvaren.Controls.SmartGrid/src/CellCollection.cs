@@ -230,7 +230,7 @@ namespace Renvaren.Controls.SmartGrid
 
 			for(int i = 0; i < m_Rows.Count; i++)
 			{
-				if((object)m_Cells[i, 0].Row == (object)row)
+				if(m_Cells[i, 0].Row == row)
 					return i;
 			}
 
@@ -244,7 +244,7 @@ namespace Renvaren.Controls.SmartGrid
 			{
 				for(int i = 0; i < m_Cells.GetLength(1); i++)
 				{
-					if((object)m_Cells[0, i].Column == (object)column)
+					if(m_Cells[0, i].Column == column)
 						return i;
 				}
 			}

@@ -231,11 +231,11 @@ namespace Renvaren.Controls.SmartGrid
                 // Values still at the grid defaults are not scaled, so only widths set explicitly
                 // change. For example, 40 * 1.5 gives 60. The header width is always scaled.
                 if (c.MinimumWidth != SmartGrid.DefaultColumnMinimumWidth)
-                    c.MinimumWidth = (int)((float)c.MinimumWidth * scaleFactor);
+                    c.MinimumWidth = (int)(c.MinimumWidth * scaleFactor);
                 if (c.Width != SmartGrid.DefaultColumnWidth)
-                    c.Width = (int)((float)c.Width * scaleFactor);
+                    c.Width = (int)(c.Width * scaleFactor);
             }
-            m_HeaderColumn.Width = (int)((float)m_HeaderColumn.Width * scaleFactor);
+            m_HeaderColumn.Width = (int)(m_HeaderColumn.Width * scaleFactor);
             Parent.UpdateLayout();
         }
 

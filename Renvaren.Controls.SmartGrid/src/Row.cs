@@ -31,7 +31,7 @@ namespace Renvaren.Controls.SmartGrid
 		/// </summary>
 		/// <param name="height">row height</param>
 		/// <param name="list">list of all items for given row</param>
-		public Row(int height, IList list) : this(height, (object) list, null) {}
+		public Row(int height, IList list) : this(height, list, null) {}
 
 		private int m_height;
 		private bool m_enabled = true;
@@ -76,14 +76,14 @@ namespace Renvaren.Controls.SmartGrid
 		/// Creates non dynamic row with default row height and specified count of items
 		/// </summary>
 		/// <param name="count">count of data items</param>
-		public Row(int count) : this(SmartGrid.DefaultRowHeight, (object) new Object[count], null) {}
+		public Row(int count) : this(SmartGrid.DefaultRowHeight, new Object[count], null) {}
 
 		/// <summary>
 		/// Creates non dynamic row with default row height 
 		/// and specified data bound to it
 		/// </summary>
 		/// <param name="list">data bound to row</param>
-		public Row(IList list) : this(SmartGrid.DefaultRowHeight, (object) list, null) {}
+		public Row(IList list) : this(SmartGrid.DefaultRowHeight, list, null) {}
 
 		/// <summary>
 		///  Creates non dynamic row with default row height 
@@ -91,13 +91,13 @@ namespace Renvaren.Controls.SmartGrid
 		/// </summary>
 		/// <param name="list">data bound to row</param>
 		/// <param name="map">`mapping of db fields and data gridcolumns</param>
-		public Row(IList list, Mapping map) : this(SmartGrid.DefaultRowHeight, (object) list, map) {}
+		public Row(IList list, Mapping map) : this(SmartGrid.DefaultRowHeight, list, map) {}
 
 		/// <summary>
 		/// Creates non dynamic row with default row height and one item for each mapped field
 		/// </summary>
 		/// <param name="map">mapping for data row</param>
-		public Row(Mapping map) : this(SmartGrid.DefaultRowHeight, (object) new Object[map.FieldCount], map) {}
+		public Row(Mapping map) : this(SmartGrid.DefaultRowHeight, new Object[map.FieldCount], map) {}
 
 		//*****************************************
 		/// <summary>

@@ -342,8 +342,8 @@ namespace Renvaren.Controls.SmartGrid
             // Heights are truncated, so 15 * 1.5 gives 22. The header row is scaled too, and then
             // the layout is rebuilt.
             foreach (Row r in InnerList)
-                r.Height = (int)((float)r.Height * scaleFactor);
-            m_HeaderRow.Height = (int)((float)m_HeaderRow.Height * scaleFactor);
+                r.Height = (int)(r.Height * scaleFactor);
+            m_HeaderRow.Height = (int)(m_HeaderRow.Height * scaleFactor);
             Parent.UpdateLayout();
         }
 

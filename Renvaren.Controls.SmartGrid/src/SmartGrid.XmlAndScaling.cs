@@ -418,11 +418,11 @@ namespace Renvaren.Controls.SmartGrid
 			float scaleX = dpix / _DPIx;
 			float scaleY = dpiy / _DPIy;
 
-			DefaultRowHeight = (int)( (float)DefaultRowHeight * scaleY );
+			DefaultRowHeight = (int)( DefaultRowHeight * scaleY );
 
-			DefaultColumnMinimumWidth = (int)( (float)DefaultColumnMinimumWidth * scaleX );
-			DefaultColumnWidth = (int)( (float)DefaultColumnWidth * scaleX );
-			DefaultTooltipWidth = (int)( (float)DefaultTooltipWidth * scaleX );
+			DefaultColumnMinimumWidth = (int)( DefaultColumnMinimumWidth * scaleX );
+			DefaultColumnWidth = (int)( DefaultColumnWidth * scaleX );
+			DefaultTooltipWidth = (int)( DefaultTooltipWidth * scaleX );
 
 			_DPIx = dpix;
 			_DPIy = dpiy;

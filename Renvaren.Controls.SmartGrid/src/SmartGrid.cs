@@ -2167,7 +2167,7 @@ namespace Renvaren.Controls.SmartGrid
 						// column's own control. The text is cleared first so a BeforeCustomEdit
 						// handler can preset text, and the cell data is loaded only if the text is
 						// still empty.
-						Control IEdit = ( cell.Column.CellEdit == CellEditType.TextBox ) ? (Control)EditingTextBox : cell.Column.CellEditCustomControl;
+						Control IEdit = ( cell.Column.CellEdit == CellEditType.TextBox ) ? EditingTextBox : cell.Column.CellEditCustomControl;
 						if ( cell.Column.CellEdit == CellEditType.TextBox )
 						{
 							IEdit.Text = "";

@@ -73,7 +73,7 @@ namespace Renvaren.Controls.SmartGrid
 			m_ForeColor = style.m_ForeColor;
 			m_DisabledColor = style.m_DisabledColor;
 			// The font reference is shared with the source, not duplicated.
-			m_Font = (Font) style.m_Font;
+			m_Font = style.m_Font;
 			m_TextAlignment = style.m_TextAlignment;
 			m_TransparentColor = style.m_TransparentColor;
 			m_AutoTransparent = style.m_AutoTransparent;
