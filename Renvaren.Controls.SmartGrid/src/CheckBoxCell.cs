@@ -244,7 +244,7 @@ namespace Renvaren.Controls.SmartGrid
 		/// </summary>
 		private string GetHashKey(Color foreColor, Color backColor)
 		{
-			string keyString = foreColor.A.ToString() + "," +
+			return foreColor.A.ToString() + "," +
 				foreColor.R.ToString() + "," + 
 				foreColor.G.ToString() + "," + 
 				foreColor.B.ToString() + "," +
@@ -252,8 +252,6 @@ namespace Renvaren.Controls.SmartGrid
 				backColor.R.ToString() + "," + 
 				backColor.G.ToString() + "," + 
 				backColor.B.ToString();
-
-			return keyString;
 		}
 	}
 }

@@ -3627,12 +3627,11 @@ namespace Renvaren.Controls.SmartGrid
 					}
 				}
 
-				Control ctl = control;
-				ctl.Bounds = rect;
-				if ( !ctl.Visible )
+				control.Bounds = rect;
+				if ( !control.Visible )
 				{
-					ctl.Show();
-					ctl.Focus();
+					control.Show();
+					control.Focus();
 				}
 			}
 			else if ( c.Column.CellEdit == CellEditType.Custom && c.Column.CellEditCustomControl != null )
