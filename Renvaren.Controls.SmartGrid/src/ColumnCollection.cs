@@ -35,7 +35,7 @@ namespace Renvaren.Controls.SmartGrid
         internal ColumnCollection(SmartGrid parent)
 		{
             Parent = parent;
-            m_HeaderColumn = new Column(12, "", "");
+            m_HeaderColumn = new Column(SmartGrid.DefaultRowHeaderWidth, "", "");
             // Before any column exists, the single entry is the header width or 0.
             if (Parent.RowHeadersVisible)
                 m_ColumnDistances = new int[1] { m_HeaderColumn.Width };

@@ -23,7 +23,7 @@ namespace Renvaren.Controls.SmartGrid
         {
             Parent = parent;
             m_HeaderRow = new Row(parent.Columns);
-            m_HeaderRow.Height = 20;
+            m_HeaderRow.Height = SmartGrid.DefaultColumnHeaderHeight;
             m_nVisibleCount = 0;
         }
 
