@@ -2598,7 +2598,7 @@ namespace Renvaren.Controls.SmartGrid
 
 			if ( m_TouchAutoScrollDiffY < 0 )
 			{
-				m_TouchAutoScrollDiffY += Math.Abs( m_TouchAutoScrollDiffY ) / DefaultColumnHeaderHeight + 1;
+				m_TouchAutoScrollDiffY += Math.Abs( m_TouchAutoScrollDiffY ) / 20 + 1;
 				if ( m_TouchAutoScrollDiffY > 0 )
 				{
 					m_TouchAutoScrollDiffY = 0;
@@ -2606,7 +2606,7 @@ namespace Renvaren.Controls.SmartGrid
 			}
 			else if ( m_TouchAutoScrollDiffY > 0 )
 			{
-				m_TouchAutoScrollDiffY -= Math.Abs( m_TouchAutoScrollDiffY ) / DefaultColumnHeaderHeight + 1;
+				m_TouchAutoScrollDiffY -= Math.Abs( m_TouchAutoScrollDiffY ) / 20 + 1;
 				if ( m_TouchAutoScrollDiffY < 0 )
 				{
 					m_TouchAutoScrollDiffY = 0;
@@ -2619,7 +2619,7 @@ namespace Renvaren.Controls.SmartGrid
 
 			if ( m_TouchAutoScrollDiffX < 0 )
 			{
-				m_TouchAutoScrollDiffX += Math.Abs( m_TouchAutoScrollDiffX ) / DefaultColumnHeaderHeight + 1;
+				m_TouchAutoScrollDiffX += Math.Abs( m_TouchAutoScrollDiffX ) / 20 + 1;
 				if ( m_TouchAutoScrollDiffX > 0 )
 				{
 					m_TouchAutoScrollDiffX = 0;
@@ -2627,7 +2627,7 @@ namespace Renvaren.Controls.SmartGrid
 			}
 			else if ( m_TouchAutoScrollDiffX > 0 )
 			{
-				m_TouchAutoScrollDiffX -= Math.Abs( m_TouchAutoScrollDiffX ) / DefaultColumnHeaderHeight + 1;
+				m_TouchAutoScrollDiffX -= Math.Abs( m_TouchAutoScrollDiffX ) / 20 + 1;
 				if ( m_TouchAutoScrollDiffX < 0 )
 				{
 					m_TouchAutoScrollDiffX = 0;
