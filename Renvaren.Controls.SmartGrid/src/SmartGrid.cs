@@ -116,7 +116,7 @@ namespace Renvaren.Controls.SmartGrid
 		private int															m_cDockedCols;				// If cDockedCols is 0 then all the columns are scrolled else leftmost ones are not scrolled
 		private int															m_cDockedRows;				// If cDockedRows is 0 then all the rows are scrolled else topmost ones are not..., topmostRowIndex must be 0
 		private int															m_lastHMaximum;
-		private int															s_scrollLastH;
+		private int															m_scrollLastH;
 	
 		// collections
 		private ColumnCollection											m_colColumns;
@@ -2167,7 +2167,7 @@ namespace Renvaren.Controls.SmartGrid
 						// column's own control. The text is cleared first so a BeforeCustomEdit
 						// handler can preset text, and the cell data is loaded only if the text is
 						// still empty.
-						Control IEdit = ( cell.Column.CellEdit == CellEditType.TextBox ) ? (Control)EditingTextBox : cell.Column.CellEditCustomControl;
+						Control IEdit = ( cell.Column.CellEdit == CellEditType.TextBox ) ? EditingTextBox : cell.Column.CellEditCustomControl;
 						if ( cell.Column.CellEdit == CellEditType.TextBox )
 						{
 							IEdit.Text = "";
@@ -2598,7 +2598,7 @@ namespace Renvaren.Controls.SmartGrid
 
 			if ( m_TouchAutoScrollDiffY < 0 )
 			{
-				m_TouchAutoScrollDiffY += Math.Abs( m_TouchAutoScrollDiffY ) / DefaultColumnHeaderHeight + 1;
+				m_TouchAutoScrollDiffY += Math.Abs( m_TouchAutoScrollDiffY ) / 20 + 1;
 				if ( m_TouchAutoScrollDiffY > 0 )
 				{
 					m_TouchAutoScrollDiffY = 0;
@@ -2606,7 +2606,7 @@ namespace Renvaren.Controls.SmartGrid
 			}
 			else if ( m_TouchAutoScrollDiffY > 0 )
 			{
-				m_TouchAutoScrollDiffY -= Math.Abs( m_TouchAutoScrollDiffY ) / DefaultColumnHeaderHeight + 1;
+				m_TouchAutoScrollDiffY -= Math.Abs( m_TouchAutoScrollDiffY ) / 20 + 1;
 				if ( m_TouchAutoScrollDiffY < 0 )
 				{
 					m_TouchAutoScrollDiffY = 0;
@@ -2619,7 +2619,7 @@ namespace Renvaren.Controls.SmartGrid
 
 			if ( m_TouchAutoScrollDiffX < 0 )
 			{
-				m_TouchAutoScrollDiffX += Math.Abs( m_TouchAutoScrollDiffX ) / DefaultColumnHeaderHeight + 1;
+				m_TouchAutoScrollDiffX += Math.Abs( m_TouchAutoScrollDiffX ) / 20 + 1;
 				if ( m_TouchAutoScrollDiffX > 0 )
 				{
 					m_TouchAutoScrollDiffX = 0;
@@ -2627,7 +2627,7 @@ namespace Renvaren.Controls.SmartGrid
 			}
 			else if ( m_TouchAutoScrollDiffX > 0 )
 			{
-				m_TouchAutoScrollDiffX -= Math.Abs( m_TouchAutoScrollDiffX ) / DefaultColumnHeaderHeight + 1;
+				m_TouchAutoScrollDiffX -= Math.Abs( m_TouchAutoScrollDiffX ) / 20 + 1;
 				if ( m_TouchAutoScrollDiffX < 0 )
 				{
 					m_TouchAutoScrollDiffX = 0;
@@ -3528,7 +3528,7 @@ namespace Renvaren.Controls.SmartGrid
 		private void DrawTextBox()
 		{
 			Cell c = SelectedCell;
-			int iFirstDockedExceptId = DockedColumns;
+			int iFirstUndockedColumn = DockedColumns;
 			if ( c.ColumnIndex >= 0 && c.RowIndex >= 0 && ( c.Column.CellEdit == CellEditType.TextBox ) )
 			{
 				Rectangle rect;
@@ -3544,9 +3544,9 @@ namespace Renvaren.Controls.SmartGrid
 				else
 				{
 					rect = new Rectangle( c.X - 1, c.Y - 1, c.Width, c.Height );
-					if ( iFirstDockedExceptId > 0 && c.ColumnIndex >= iFirstDockedExceptId )
+					if ( iFirstUndockedColumn > 0 && c.ColumnIndex >= iFirstUndockedColumn )
 					{
-						Cell cDocked = Cells[c.RowIndex, iFirstDockedExceptId - 1];
+						Cell cDocked = Cells[c.RowIndex, iFirstUndockedColumn - 1];
 						if ( ( cDocked.X + cDocked.Width ) > c.X )
 						{
 							rect.Width -= cDocked.X + cDocked.Width - rect.X;
@@ -3593,7 +3593,7 @@ namespace Renvaren.Controls.SmartGrid
 		private void DrawControl( Control control )
 		{
 			Cell c = Cells[m_nEditedRow, m_nEditedColumn];
-			int iFirstDockedExceptId = DockedColumns;
+			int iFirstUndockedColumn = DockedColumns;
 			if ( c.ColumnIndex >= 0 && c.RowIndex >= 0 && ( c.Column.CellEdit == CellEditType.Custom ) )
 			{
 				Rectangle rect;
@@ -3607,9 +3607,9 @@ namespace Renvaren.Controls.SmartGrid
 				else
 				{
 					rect = new Rectangle( c.X - 1, c.Y - 1, c.Width + 1, c.Height + 1 );
-					if ( iFirstDockedExceptId > 0 && c.ColumnIndex >= iFirstDockedExceptId )
+					if ( iFirstUndockedColumn > 0 && c.ColumnIndex >= iFirstUndockedColumn )
 					{
-						Cell cDocked = Cells[c.RowIndex, iFirstDockedExceptId - 1];
+						Cell cDocked = Cells[c.RowIndex, iFirstUndockedColumn - 1];
 						if ( ( cDocked.X + cDocked.Width ) > c.X )
 						{
 							rect.Width -= cDocked.X + cDocked.Width - rect.X;
@@ -3627,12 +3627,11 @@ namespace Renvaren.Controls.SmartGrid
 					}
 				}
 
-				Control ctl = control;
-				ctl.Bounds = rect;
-				if ( !ctl.Visible )
+				control.Bounds = rect;
+				if ( !control.Visible )
 				{
-					ctl.Show();
-					ctl.Focus();
+					control.Show();
+					control.Focus();
 				}
 			}
 			else if ( c.Column.CellEdit == CellEditType.Custom && c.Column.CellEditCustomControl != null )
@@ -3921,7 +3920,7 @@ namespace Renvaren.Controls.SmartGrid
 			int iScrollDifH = m_scrollDifH;
 			if ( m_bCountTopMostRowIndex )
 			{
-				CountTopmostRowIndex2();
+				CountTopmostRowIndexFromStart();
 			}
 			if ( TopmostRowIndexInternal < Rows.Count )
 			{
@@ -3980,7 +3979,7 @@ namespace Renvaren.Controls.SmartGrid
 		/// rows from the start. ScrollVPos counts visible rows only, so hidden rows are skipped
 		/// through GetNextVisibleRowIndex.
 		/// </summary>
-		private void CountTopmostRowIndex2()
+		private void CountTopmostRowIndexFromStart()
 		{
 			int nDocked = DockedRows;
 			TopmostRowIndexInternal = -1;
@@ -4441,7 +4440,7 @@ namespace Renvaren.Controls.SmartGrid
 			}
 
 			ScrollHPos = value;
-			s_scrollLastH = m_hScrollBar.Value;
+			m_scrollLastH = m_hScrollBar.Value;
 			m_bHScrollBarNeedsUpdating = false;
 			// Updating the horizontal range can change whether the horizontal bar is visible,
 			// which changes the height available to the vertical bar.
@@ -4521,8 +4520,8 @@ namespace Renvaren.Controls.SmartGrid
 				e.Edge |= ScrollEdge.Right;
 			}
 
-			SetChangeScroll( ( iPos - s_scrollLastH ), 0 );
-			s_scrollLastH = iPos;
+			SetChangeScroll( ( iPos - m_scrollLastH ), 0 );
+			m_scrollLastH = iPos;
 		}
 
 		/// <summary>
