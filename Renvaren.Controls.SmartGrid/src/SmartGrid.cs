@@ -95,8 +95,8 @@ namespace Renvaren.Controls.SmartGrid
 	
 		private int															m_activeRowIndex = -1; // the index of the current row ( directly - though showing may be scrolled )
 		private int															m_activeColumnIndex = -1; // the index of the current column
-		private int															m_scrollDifV;	// total of the rows scrolled since the last redraw, used in FastDraw
-		private int															m_scrollDifH;	// total of the columns scrolled since the last redraw, used in FastDraw
+		private int															m_scrollDifV;	// total of the rows scrolled since the last redraw, used in FastScroll
+		private int															m_scrollDifH;	// total of the columns scrolled since the last redraw, used in FastScroll
 		
 		// data and querying
 		private DataConnector												m_dbConnector;
@@ -198,7 +198,7 @@ namespace Renvaren.Controls.SmartGrid
 		// ToolTips
 		private bool														m_showToolTips;					// Whether ToolTips are shown
 		private bool														m_bShowingToolTip;
-		private List<TooltipArea>											m_alTooltips = new List<TooltipArea>();		// A cache of areas defined to display tooltips ( TooltipInfo )
+		private List<TooltipArea>											m_alTooltips = new List<TooltipArea>();		// A cache of areas defined to display tooltips ( TooltipArea )
 		private ToolTip														m_ToolTip;						// The ToolTipControl
 
 		// TouchScrolling
