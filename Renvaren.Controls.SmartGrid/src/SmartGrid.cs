@@ -2088,7 +2088,7 @@ namespace Renvaren.Controls.SmartGrid
 				{
 					if ( s != string.Empty )
 					{
-						b = ( Convert.ToInt32( s ) == 0 ) ? false : true;
+						b = Convert.ToInt32( s ) != 0;
 					}
 				}
 				catch
@@ -3940,7 +3940,7 @@ namespace Renvaren.Controls.SmartGrid
 				int iFastScroll = FastScroll( iScrollDifH == 0 ? iScrollDifV : 0, iScrollDifV == 0 ? iScrollDifH : 0, iPrevFirstRowIndex, iPrevLastRowIndex );
 				// A fast-scroll result is trusted only when Validate reported that the grid fits.
 				// Otherwise 0 is passed so every cell is drawn.
-				m_colCells.Draw( gr, bResult ? iFastScroll : 0, iScrollDifH == 0 ? true : false );
+				m_colCells.Draw( gr, bResult ? iFastScroll : 0, iScrollDifH == 0 );
 			}
 			else
 			{
@@ -5314,7 +5314,7 @@ namespace Renvaren.Controls.SmartGrid
 			base.OnParentChanged( e );
 			if ( m_dbConnector != null )
 			{
-				m_dbConnector.IsDesignTime = ( Site == null ? false : true );
+				m_dbConnector.IsDesignTime = Site != null;
 			}
 		}
 
